@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using I2.Loc;
+using SYVILIO.Meta;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Assertions;
+using UnityEngine.UI;
+using Button = UnityEngine.UI.Button;
+
+namespace SYVILIO.Exploration.Map
+{
+    /// <summary>
+    /// Confirms one mission: embarking loads its scene, while cancelling only hides this panel.
+    /// </summary>
+    public class MissionConfirmWindow : MonoBehaviour
+    {
+        public TextMeshProUGUI missionTitleText;
+        public Button         embarkButton;
+        public Button         cancelButton;
+
+        private MissionInfo _missionInfo;
+
+        public void Awake()
+        {
+            embarkButton.onClick.AddListener(OnEmbarkClicked);
+            cancelButton.onClick.AddListener(OnCancelClicked);
+        }
+
+        private void OnEmbarkClicked()
+        {
+            // Relies on Show having set _missionInfo before the button can be clicked.
+            GameSessionManager.Instance.BeginLoadScene(_missionInfo.scene.BuildIndex);
+            GameSessionManager.Instance.FinishLoadScene();
+        }
+
+        private void OnCancelClicked()
+        {
+            Hide();
+        }
+
+        internal void Show(MissionInfo info)
+        {
+            gameObject.SetActive(true);
+            missionTitleText.text = LocalizationManager.GetTermTranslation(info.mainText);
+            _missionInfo          = info;
+        }
+
+        public void Hide()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+
+
+    public class MissionSelectWindow : MonoBehaviour
+    {
+        public MissionConfirmWindow confirmWindow;
+
+        public List<MissionButton> missionButtons;
+        public List<GameObject>    filigrees;
+
+        public Button cancelButton;
+
+        public void Show()
+        {
+            gameObject.SetActive(true);
+
+            cancelButton.onClick.AddListener(OnCancel);
+
+            UpdateButtons();
+        }
+
+        public void Hide()
+        {
+            gameObject.SetActive(false);
+        }
+
+        private void UpdateButtons()
+        {
+            var missions = GetMissionInfo();
+            // Runs to the larger of the two counts, so spare buttons get hidden and missions
+            // without a button are caught.
+            for (int i = 0; i < Mathf.Max(missions.Count, missionButtons.Count); i++)
+            {
+                if (i >= missions.Count || i >= missionButtons.Count)
+                {
+                    // Having more unlocked missions than buttons throws rather than dropping
+                    // missions silently.
+                    if (i >= missionButtons.Count)
+                        throw new System.InvalidOperationException("Too many missions!");
+                    if (i >= missions.Count)
+                    {
+                        missionButtons[i].gameObject.SetActive(false);
+                        // The filigree before an unused slot is hidden only from the third slot
+                        // on. For example, one mission with three buttons hides buttons 1 and 2
+                        // but only filigrees[1].
+                        if (i > 1)
+                        {
+                            filigrees[i-1].SetActive(false);
+                        }
+                    }
+                    continue;
+                }
+                
+                var m = missions[i];
+
+                missionButtons[i].mainTextLabel.text = LocalizationManager.GetTermTranslation(m.mainText);
+                missionButtons[i].subTextLabel.text  = LocalizationManager.GetTermTranslation(m.subText);
+
+                // m is declared inside the loop, so each lambda captures its own mission rather
+                // than the last one.
+                missionButtons[i].button.onClick.AddListener(() => OnButtonClick(m));
+            }
+        }
+
+        private void OnCancel()
+        {
+            gameObject.SetActive(false);
+        }
+
+        private void OnButtonClick(MissionInfo info)
+        {
+            confirmWindow.Show(info);
+        }
+
+        private List<MissionInfo> GetMissionInfo()
+        {
+            var missions = new List<MissionInfo>();
+            var player   = GameSessionManager.Instance.playerData;
+
+            // The order of these checks sets the button order. A mission is listed only while its
+            // phase is exactly TalkedFirst.
+            if (player.thymeriaPhase == ThymeriaPhase.TalkedFirst)
+                missions.Add(MissionInfo.From("thymeria", 1));
+            if (player.magesPhase == MagesPhase.TalkedFirst)
+                missions.Add(MissionInfo.From("academy", 1));
+            if (player.blackMarketPhase == BlackMarketPhase.TalkedFirst)
+                missions.Add(MissionInfo.From("black-market", 1));
+
+            return missions;
+        }
+    }
+}

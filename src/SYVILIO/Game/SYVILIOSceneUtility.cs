@@ -1,0 +1,31 @@
+using SYVILIO.Exploration;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace SYVILIO.Game
+{
+    public static class SYVILIOSceneUtility
+    {
+        /// <summary>
+        /// Returns the build index of the first build scene whose file name, without folder or
+        /// extension, matches exactly. For example "Assets/Scenes/Map.unity" gives "Map". Returns
+        /// -1 when nothing matches.
+        /// </summary>
+        public static int GetBuildIndexBySceneName(string sceneName)
+        {
+            int buildScenes = SceneManager.sceneCountInBuildSettings;
+            for (int n = 0; n < buildScenes; n++)
+            {
+                string scenePath = SceneUtility.GetScenePathByBuildIndex(n);
+                int slash = scenePath.LastIndexOf('/');
+                int dot = scenePath.LastIndexOf('.');
+                if (scenePath.Substring(slash + 1, dot - slash -1).Equals(sceneName))
+                {
+                    return n;
+                }
+            }
+
+            return -1;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SYVILIO.PartyConfiguration
+{
+    public class HoverTooltip : MonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScreenshotUtility : MonoBehaviour
+{
+    private void TakeScreenshot()
+    {
+
+    }
+
+    public int superSize = 2;
+}
