@@ -47,7 +47,7 @@ public class ModifierList
     /// base, and set replaces the base with flats discarded. Example: base 10, adds 0.2 and 0.3,
     /// multiplier 2, flat 5 gives (10+5)*3 = 45; with set 4 it gives 12.
     /// </summary>
-    public float GetValue(float baseValue)
+    public float GetValue(float baseValue = 1f)
     {
         float multiplier = 1;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Cinemachine;
 
 public class Rotate : MonoBehaviour
 {

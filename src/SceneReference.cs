@@ -9,6 +9,10 @@ public class SceneReference : ISerializationCallbackReceiver
     private string scenePath = string.Empty;
     [SerializeField]
     public UnityEngine.Object sceneAsset;
+
+    public SceneReference() { }
+    public SceneReference(string scenePath) { this.scenePath = scenePath; }
+
     public bool IsValidSceneAsset
     {
         get

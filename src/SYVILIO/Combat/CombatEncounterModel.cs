@@ -78,23 +78,10 @@ namespace SYVILIO.Combat
             turnOrder = new TurnOrder(this);
         }
 
-        /// <summary>
-        /// Subscribes to every unit's death before combat starts, so any delayed actions a dead
-        /// unit owns are dropped. Win/loss conditions are initialized only after the map exists,
-        /// because they may query it.
-        /// </summary>
         public void InitializeMap(Transform mapOrigin, IMapDataSource mapDataSource, List<CombatUnit> units)
         {
             map = new Map(mapOrigin, mapDataSource, units);
-            foreach (Map.UnitData unitData in map.units)
-            {
-                unitData.unit.actor.health.OnDeath += OnUnitDied;
-            }
             combatState.value = CombatState.NotInCombat;
-            foreach (WinLossConditionContainer winLossConditionContainer in winLossConditions)
-            {
-                winLossConditionContainer.condition.Initialize(this);
-            }
         }
 
         /// <summary>
@@ -158,10 +145,20 @@ namespace SYVILIO.Combat
 
         /// <summary>
         /// The state must be InCombat before the turn order is built and the first turn starts.
+        /// Deaths are subscribed to and the win/loss conditions initialized only here, once
+        /// placement is over, so placed units count too; a dead unit's delayed actions are dropped.
         /// </summary>
         public void BeginCombat()
         {
             combatState.value = CombatState.InCombat;
+            foreach (Map.UnitData unitData in map.units)
+            {
+                unitData.unit.actor.health.OnDeath += OnUnitDied;
+            }
+            foreach (WinLossConditionContainer winLossConditionContainer in winLossConditions)
+            {
+                winLossConditionContainer.condition.Initialize(this);
+            }
             turnOrder.Initialize();
             turnOrder.AdvanceTurn(false); //Don't end the turn of whoever was last in the queue
             StartCurrentTurn();
@@ -205,6 +202,8 @@ namespace SYVILIO.Combat
             }
             if (turnOrderable.combatUnit != null)
             {
+                // Cleared first, so a unit that gets two turns in a row still raises a change.
+                activeUnit.value = null;
                 activeUnit.value = turnOrderable.combatUnit;
                 activeDelayedAction.value = null;
                 if (GetAllegiance(activeUnit.value) == Allegiance.Enemy)

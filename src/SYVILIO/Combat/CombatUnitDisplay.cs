@@ -1,5 +1,4 @@
 using System;
-using Core.Math;
 using SYVILIO.Meta;
 using UnityEngine;
 

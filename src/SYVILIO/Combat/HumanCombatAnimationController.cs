@@ -130,6 +130,7 @@ namespace SYVILIO.Combat {
                     newWeapon = Weapon.TwoHandSpear;
                     break;
                 case Meta.Weapon.Type.Fist:
+                case Meta.Weapon.Type.None:
                     newWeapon = Weapon.Unarmed;
                     break;
                 case Meta.Weapon.Type.Dagger:

@@ -20,7 +20,7 @@ namespace SYVILIO.Combat
         /// CellToWorldLocation is taken as the cell's corner. With a 1x1 cell at corner (3,0,5),
         /// the center is (3.5,0,5.5).
         /// </summary>
-        public static Bounds GetCellWorldBounds(Map map, Vector2Int location)
+        public static Bounds GetCellWorldBounds(this Map map, Vector2Int location)
         {
             Vector3 centerLocation = map.CellToWorldLocation(location);
             Cell cell = map.GetCell(location);
@@ -40,7 +40,7 @@ namespace SYVILIO.Combat
         /// Fails for an out-of-bounds location, for initial placement outside
         /// validInitialUnitLocations, and for a null, non-traversable or occupied cell.
         /// </summary>
-        public static bool CanPlaceUnitAt(Map map, Vector2Int location, bool isInitialPlacement)
+        public static bool CanPlaceUnitAt(this Map map, Vector2Int location, bool isInitialPlacement = true)
         {
             if (!map.IsInBounds(location))
             {
@@ -60,7 +60,7 @@ namespace SYVILIO.Combat
         /// Compares by reference to the meta unit and stops at the first match. An empty unit list
         /// gives false.
         /// </summary>
-        public static bool IsMetaUnitOnMap(Map map, Meta.Unit metaUnit)
+        public static bool IsMetaUnitOnMap(this Map map, Meta.Unit metaUnit)
         {
             foreach (Map.UnitData unit in map.units)
             {

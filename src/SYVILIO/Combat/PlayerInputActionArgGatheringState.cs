@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SYVILIO.Combat.Actions;
-using SYVILIO.UserInput;
 
 namespace SYVILIO.Combat {
 /// <summary>

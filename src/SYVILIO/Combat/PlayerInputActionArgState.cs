@@ -1,5 +1,4 @@
 using SYVILIO.Combat.Actions;
-using SYVILIO.UserInput;
 
 namespace SYVILIO.Combat {
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SYVILIO.Combat.Actions;
-using SYVILIO.UserInput;
 using UnityEngine;
 
 namespace SYVILIO.Combat {

@@ -1,5 +1,3 @@
-using SYVILIO.Combat.Abilities;
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SYVILIO.Combat.Actions;
 using SYVILIO.Combat.UI;
-using SYVILIO.UserInput;
 using UnityEngine;
 
 namespace SYVILIO.Combat {

@@ -1,5 +1,4 @@
 using System;
-using SYVILIO.Battle;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

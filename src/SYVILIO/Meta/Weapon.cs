@@ -19,6 +19,7 @@ namespace SYVILIO.Meta
             Axe,
             Spear,
             Bow,
+            None,
         }
 
         public VisualWeapon combatVisuals;

@@ -1,5 +1,3 @@
-using Quaritec.Shared.Awaitables;
-using Quaritec.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -87,7 +87,7 @@ namespace SYVILIO.Combat.Actions
 			this.executor = executor;
 		}
 
-		public abstract UnitActionInstance Create(CombatEncounterModel combatEncounterModel, List<UnitActionParameter> parameters);
+		public abstract UnitActionInstance Create(CombatEncounterModel combatEncounterModel, List<UnitActionParameter> parameters = null);
 	}
 
 	public abstract class UnitAction<DataType> : UnitAction
@@ -161,6 +161,7 @@ namespace SYVILIO.Combat.Actions
 		public CombatEncounterModel combatEncounterModel { get; protected set; }
 		public UnitAction unitAction { get; protected set; }
 
+		public virtual void ExecutePreDelay() { }
 		public abstract void Execute();
 		public abstract void Undo();
 	}

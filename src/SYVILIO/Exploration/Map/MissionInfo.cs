@@ -15,7 +15,8 @@ namespace SYVILIO.Exploration.Map
 
         /// <summary>
         /// Builds localization keys from a name and number. For example ("Guards", 2) gives
-        /// "mission/name/Guards-2" and "mission/description/Guards-2". The scene is left unset.
+        /// "mission/name/Guards-2" and "mission/description/Guards-2". The scene is the build scene
+        /// "Assets/Scenes/Combat/Guards-2.unity".
         /// </summary>
         public static MissionInfo From(string main, int number)
         {
@@ -23,6 +24,7 @@ namespace SYVILIO.Exploration.Map
             {
                 mainText = $"mission/name/{main}-{number}",
                 subText = $"mission/description/{main}-{number}",
+                scene = new SceneReference($"Assets/Scenes/Combat/{main}-{number}.unity"),
             };
         }
     }

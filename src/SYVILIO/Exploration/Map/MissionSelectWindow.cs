@@ -3,7 +3,6 @@ using I2.Loc;
 using SYVILIO.Meta;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
 

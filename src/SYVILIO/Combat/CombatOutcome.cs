@@ -1,0 +1,9 @@
+namespace SYVILIO.Combat
+{
+    public enum CombatOutcome
+    {
+        Undetermined,
+        Won,
+        Lost
+    }
+}

@@ -1,0 +1,10 @@
+namespace SYVILIO.Combat
+{
+    public enum CombatState
+    {
+        Uninitialized,
+        NotInCombat,
+        InCombat,
+        Finished
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYVILIO.Combat
+{
+    public enum SYVILIOCastingType
+    {
+        Attack,
+        AOE
+    }
+}

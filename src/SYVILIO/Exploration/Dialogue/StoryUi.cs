@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using Ink.Runtime;
+using SYVILIO.Game;
+using SYVILIO.Meta;
+using TMPro;
+using UnityEngine;
+
+namespace SYVILIO.Exploration.Dialogue
+{
+    /// <summary>
+    /// Runs the ink story: shows each line, moves on with a click, offers choices through ChoiceUi
+    /// and sends every tag out through OnHandleTag. When the story runs out it hides and raises
+    /// OnStoryComplete.
+    /// </summary>
+    public class StoryUi : MonoBehaviour
+    {
+        public static StoryUi Instance { get; private set; }
+
+        /// <summary>
+        /// Resources path of the ink source, e.g. "Story" for Resources/Story.ink.
+        /// </summary>
+        public string storyPath = "Story";
+        /// <summary>
+        /// Shown while a story runs; holds the line text and the choices.
+        /// </summary>
+        public GameObject panel;
+        public TextMeshProUGUI text;
+        public List<ChoiceUi> choices;
+        public DialogueStageUI stageUi;
+
+        /// <summary>
+        /// (name, value) of each tag of a shown line; "actor: Vex" gives ("actor", "Vex").
+        /// </summary>
+        public event Action<string, string> OnHandleTag;
+        public event Action OnStoryComplete;
+
+        public bool IsShown { get; private set; }
+
+        Story _story;
+
+        void Awake()
+        {
+            Instance = this;
+            _story = new Story(Resources.Load<TextAsset>(storyPath).text);
+            panel.SetActive(false);
+            HideChoices();
+        }
+
+        void Update()
+        {
+            // A click first finishes a running actor fade. Otherwise it shows the next line, unless
+            // a choice is waiting.
+            if (IsShown && Input.GetMouseButtonDown(0))
+            {
+                if (stageUi.TryInterrupt()) return;
+                if (_story.currentChoices.Count > 0) return;
+                ContinueStory();
+            }
+        }
+
+        public void SetPathString(string knotPath)
+        {
+            _story.ChoosePathString(knotPath);
+            IsShown = true;
+            panel.SetActive(true);
+            ContinueStory();
+        }
+
+        /// <summary>
+        /// Ends the shown story as if it had run out.
+        /// </summary>
+        public void DebugSkip()
+        {
+            if (IsShown) EndStory();
+        }
+
+        void ContinueStory()
+        {
+            if (!_story.canContinue)
+            {
+                EndStory();
+                return;
+            }
+
+            text.text = _story.Continue().Trim();
+            foreach (string tag in _story.currentTags)
+            {
+                HandleTag(tag);
+            }
+            ShowChoices();
+        }
+
+        void HandleTag(string tag)
+        {
+            var (name, value) = SplitTag(tag);
+            OnHandleTag?.Invoke(name, value);
+
+            // Handle {scene:scene_name}
+            if (name.Equals("scene", StringComparison.OrdinalIgnoreCase))
+            {
+                int buildIndex = SYVILIOSceneUtility.GetBuildIndexBySceneName(value);
+                if (buildIndex < 0)
+                {
+                    Debug.LogError($"Processing scene tag, but no build scene is named {value}!");
+                    return;
+                }
+                GameSessionManager.Instance.BeginLoadScene(buildIndex);
+                GameSessionManager.Instance.FinishLoadScene();
+            }
+        }
+
+        static (string name, string value) SplitTag(string tag)
+        {
+            var parser = new TokenParser(tag);
+            string name = parser.NextToken(':').ToString();
+            return (name, parser.UntilEnd().ToString());
+        }
+
+        void ShowChoices()
+        {
+            List<Choice> current = _story.currentChoices;
+            for (int i = 0; i < choices.Count; i++)
+            {
+                choices[i].gameObject.SetActive(i < current.Count);
+                if (i >= current.Count) continue;
+
+                // A choice tagged {input:variable} asks for text to store in that ink variable.
+                string variable = null;
+                foreach (string tag in current[i].tags ?? new List<string>())
+                {
+                    var (name, value) = SplitTag(tag);
+                    if (name.Equals("input", StringComparison.OrdinalIgnoreCase)) variable = value;
+                }
+
+                if (variable != null) choices[i].SetAsInput(OnInputConfirm, variable, i);
+                else choices[i].SetAsChoice(current[i].text, OnChoice, i);
+            }
+        }
+
+        void HideChoices()
+        {
+            foreach (ChoiceUi choice in choices)
+            {
+                choice.gameObject.SetActive(false);
+            }
+        }
+
+        void OnChoice(int index)
+        {
+            HideChoices();
+            _story.ChooseChoiceIndex(index);
+            ContinueStory();
+        }
+
+        void OnInputConfirm(string input, string variableName, int index)
+        {
+            _story.variablesState[variableName] = input;
+            OnChoice(index);
+        }
+
+        void EndStory()
+        {
+            IsShown = false;
+            panel.SetActive(false);
+            HideChoices();
+            stageUi.ClearStage();
+            OnStoryComplete?.Invoke();
+        }
+
+        void OnDestroy()
+        {
+            if (Instance == this) Instance = null;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SYVILIO.Meta
+{
+    /// <summary>
+    /// An entry SYVILIODatabase looks up by id.
+    /// </summary>
+    public interface IDatabaseEntry
+    {
+        string id { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SYVILIO.Meta
+{
+    /// <summary>
+    /// Marks a data part of an Item; items find their parts by type.
+    /// </summary>
+    public interface IItemComponent
+    {
+    }
+}

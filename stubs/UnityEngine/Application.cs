@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.Application (Unity engine): always playing; Quit sets EngineHost.QuitRequested.
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        /// <summary>Raised for every Debug.Log* message.</summary>
+        public static event LogCallback logMessageReceived;
+
+        public static bool isPlaying => true;
+
+        public static void Quit() => EngineHost.QuitRequested = true;
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type) =>
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.AsyncOperation (Unity engine): a scene load/unload that completes at the end of a frame.
+using System;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        private Action<AsyncOperation> _completed;
+
+        public bool isDone { get; private set; }
+
+        /// <summary>0 until done; 0.9 while a load waits for allowSceneActivation; 1 when done.</summary>
+        public float progress => isDone ? 1f : allowSceneActivation ? 0f : 0.9f;
+
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+
+        /// <summary>Fires once when done; a handler added after that runs at once.</summary>
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (isDone)
+                {
+                    value?.Invoke(this);
+                }
+                else
+                {
+                    _completed += value;
+                }
+            }
+            remove => _completed -= value;
+        }
+
+        internal void Complete()
+        {
+            isDone = true;
+            Action<AsyncOperation> handlers = _completed;
+            _completed = null;
+            try
+            {
+                handlers?.Invoke(this);
+            }
+            catch (Exception ex)
+            {
+                Debug.LogException(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.Collider, BoxCollider and Rigidbody2D (Unity engine): stored settings, no physics simulation.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private bool m_IsTrigger;
+
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 size { get => m_Size; set => m_Size = value; }
+    }
+
+    /// <summary>Its rotation (degrees about z) is the transform's.</summary>
+    public sealed class Rigidbody2D : Component
+    {
+        public float rotation
+        {
+            get => transform.eulerAngles.z;
+            set
+            {
+                Vector3 e = transform.eulerAngles;
+                transform.rotation = Quaternion.Euler(e.x, e.y, value);
+            }
+        }
+
+        public void MoveRotation(float angle) => rotation = angle;
+    }
+}
