@@ -1,9 +1,7 @@
 // The build settings: every scene and prefab of the game, registered in code by the domain files under Host/Scenes/.
 using System.Collections.Generic;
 using System.IO;
-using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -20,6 +18,7 @@ namespace Host
         static partial void RegisterDialogue();            // dialogue stage, backgrounds and background scenes
         static partial void RegisterMap();                 // town map
         static partial void RegisterCombat();              // combat scenes, one per mission
+        static partial void RegisterCombatEffects();       // ability effect prefabs
         static partial void RegisterPartyConfiguration();  // party configuration
 
         public static void Register()
@@ -29,11 +28,8 @@ namespace Host
             RegisterDialogue();
             RegisterMap();
             RegisterCombat();
+            RegisterCombatEffects();
             RegisterPartyConfiguration();
-            if (!Exists("Title"))
-            {
-                RegisterPlaceholderTitle();
-            }
         }
 
         /// <summary>Scene names of the build settings, in build index order.</summary>
@@ -51,21 +47,6 @@ namespace Host
         public static bool Exists(string nameOrPath)
         {
             return Names().Contains(Path.GetFileNameWithoutExtension(nameOrPath));
-        }
-
-        // Stands in for the title scene until the game's own is registered, so the commands can be tried.
-        static void RegisterPlaceholderTitle()
-        {
-            Build.Scene("Title", () =>
-            {
-                Build.TopDownCamera(Vector3.zero, 5f);
-                Transform canvas = Build.Canvas().transform;
-                var title = Build.Text(canvas, "Heading", "Placeholder title");
-                Button button = Build.Button(canvas, "StartButton", "Start");
-                button.onClick.AddListener(() => title.text = "Start pressed");
-                var input = Build.InputField(canvas, "NameInput");
-                input.onSubmit.AddListener(text => title.text = $"Hello, {text}");
-            });
         }
     }
 }

@@ -12,10 +12,11 @@ namespace Talrovik
         
         private void Update()
         {
-            // Spins around the world origin when no target is set; the height is kept, so the
-            // orbit stays on the XZ plane.
+            // Spins around the world origin when no target is set; the height is kept and left out
+            // of the radius, so the orbit stays on the XZ plane.
             Vector3 center = target?.position ?? Vector3.zero;
             Vector3 pos = transform.position - center;
+            pos.y = 0f;
 
             // Atan2(x, z) gives the angle measured from +Z, matching the Sin for x and Cos for z
             // below; speed is in radians per second.

@@ -176,6 +176,12 @@ namespace SYVILIO.Combat
         /// </summary>
         public void AdvanceTurn()
         {
+            // No turn starts once the combat is over, or the enemy routine runs on with no one to fight.
+            if (combatState.value == CombatState.Finished)
+            {
+                return;
+            }
+
             if (activeUnit.value == null)
             {
                 if (activeDelayedAction.value != null)

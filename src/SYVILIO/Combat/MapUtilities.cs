@@ -132,8 +132,7 @@ namespace SYVILIO.Combat
         /// <summary>
         /// Breadth-first flood fill out to at most `range` steps. walkInfo receives every reached
         /// cell with its step count and its predecessor, and the origin's predecessor is itself.
-        /// maxJumpHeight is not applied here, so any height limit has to be part of
-        /// IsValidLocation.
+        /// A step off the map or up or down more than maxJumpHeight is never taken.
         /// </summary>
         public static void GetTilesInRange(
             Map map,
@@ -147,6 +146,7 @@ namespace SYVILIO.Combat
             // walkInfo is cleared first, so a rejected origin leaves it empty instead of keeping
             // stale data.
             walkInfo.Clear();
+            IsValidLocation = WrapIsValidLocationWithMaxJumpHeight(IsValidLocation, maxJumpHeight);
 
             Queue<TileInfo> queue = new Queue<TileInfo>();
             // The origin is checked as a step from itself to itself. If it fails, nothing is

@@ -53,8 +53,9 @@ namespace SYVILIO.Combat
         void OnSelectionChanged()
         {
             // Only the unit on the selected cell is outlined. GetCell receives a nullable cell,
-            // and a null cell turns the outline off.
-            var cell = combatEncounterModel.map.GetCell(combatEncounterModel.playerInputModel.unitSelection.value);
+            // and a null cell turns the outline off; so does a map not built yet (a scene opened
+            // directly starts its units before the master scene's Ready).
+            var cell = combatEncounterModel.map?.GetCell(combatEncounterModel.playerInputModel.unitSelection.value);
             outline.enabled = cell?.unit == unit;
         }
     }

@@ -131,7 +131,8 @@ namespace SYVILIO.Combat.Actions
             }
             else
             {
-                return model.delayedActions.Contains(orderable.delayedAction);
+                // The running delayed action stays until AdvanceTurn finishes it, or the unit after it loses its turn.
+                return model.delayedActions.Contains(orderable.delayedAction) || model.activeDelayedAction.value == orderable.delayedAction;
             }
         }
 

@@ -38,6 +38,7 @@ namespace SYVILIO.Exploration.Dialogue
         public bool IsShown { get; private set; }
 
         Story _story;
+        bool _firstLinePending;
 
         void Awake()
         {
@@ -49,6 +50,15 @@ namespace SYVILIO.Exploration.Dialogue
 
         void Update()
         {
+            // The first line waits for an Update, so tag handlers that subscribe in Start (the stage,
+            // the backgrounds) see its tags even when the story starts as the master scene loads.
+            if (_firstLinePending)
+            {
+                _firstLinePending = false;
+                ContinueStory();
+                return;
+            }
+
             // A click first finishes a running actor fade. Otherwise it shows the next line, unless
             // a choice is waiting.
             if (IsShown && Input.GetMouseButtonDown(0))
@@ -64,7 +74,7 @@ namespace SYVILIO.Exploration.Dialogue
             _story.ChoosePathString(knotPath);
             IsShown = true;
             panel.SetActive(true);
-            ContinueStory();
+            _firstLinePending = true;
         }
 
         /// <summary>
@@ -162,6 +172,7 @@ namespace SYVILIO.Exploration.Dialogue
         void EndStory()
         {
             IsShown = false;
+            _firstLinePending = false;
             panel.SetActive(false);
             HideChoices();
             stageUi.ClearStage();

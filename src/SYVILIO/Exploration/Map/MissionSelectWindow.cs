@@ -102,6 +102,9 @@ namespace SYVILIO.Exploration.Map
                 }
                 
                 var m = missions[i];
+                // A button hidden as spare by an earlier Show is shown again once its mission unlocks.
+                missionButtons[i].gameObject.SetActive(true);
+                if (i > 1) filigrees[i-1].SetActive(true);
 
                 missionButtons[i].mainTextLabel.text = LocalizationManager.GetTermTranslation(m.mainText);
                 missionButtons[i].subTextLabel.text  = LocalizationManager.GetTermTranslation(m.subText);

@@ -1,0 +1,203 @@
+using System.Collections.Generic;
+using Host;
+using Ink.Runtime;
+using SYVILIO.Exploration.Dialogue;
+using SYVILIO.Meta;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class DialogueTests
+    {
+        static StoryUi Story => StoryUi.Instance;
+        static string Line => StoryUi.Instance.text.text;
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+
+        static Session Open(string scene)
+        {
+            var session = new Session();
+            session.Start(scene);
+            return session;
+        }
+
+        // Opens the master scene alone and runs the given ink from knot start, recording tags and errors.
+        static Session RunInk(string ink, string start, List<string> tags, List<string> errors)
+        {
+            Session session = Open("Main");
+            EngineHost.SetField(Story, "_story", new Story(ink));
+            Story.OnHandleTag += (name, value) => tags.Add($"{name}={value}");
+            Application.logMessageReceived += (message, trace, type) =>
+            {
+                if (type == LogType.Error) errors.Add(message);
+            };
+            Story.SetPathString(start);
+            session.Do("wait 1.5");
+            return session;
+        }
+
+        [Fact]
+        public void StartButtonLoadsTheMasterSceneThenTheOpeningInTheEmptyScene()
+        {
+            Session session = Open("Title");
+            var start = Session.FindActive<UnityEngine.UI.Button>("StartButton");
+            Assert.Equal("pressed StartButton", session.Do("press StartButton"));
+            session.Do("wait 0.5");
+
+            Assert.False(start.interactable);
+            Assert.True(Loaded("Main") && Loaded("Empty") && !Loaded("Title"));
+            Assert.Equal("Empty", SceneManager.GetActiveScene().name);
+            Assert.False(GameSessionManager.Instance.directSceneLoad);
+            Assert.True(Story.IsShown);
+            Assert.Equal("Rain drums on the cobbles of the lower town.", Line);
+        }
+
+        [Fact]
+        public void OpeningTakesAChoiceAndANameAndEndsOnTheTownMap()
+        {
+            Session session = Open("Empty");
+            int completed = 0;
+            Story.OnStoryComplete += () => completed++;
+            session.Do("wait 1.5");
+            session.Do("click");
+            Assert.Contains("Label \"Keep walking\"", session.Do("show"));
+            session.Do("press Choice1");
+            Assert.Equal("Not so fast. I wasn't finished with you.", Line);
+            session.Do("click");
+            Assert.Equal("typed into Input", session.Do("type Mira"));
+            Assert.Equal("Mira, is it? Follow me to the guard office.", Line);
+            session.Do("wait 1.5");
+            session.Do("click");
+            Assert.Contains("Mira. I could use", Line);
+            session.Do("click");
+            session.Do("wait 1");
+
+            // The scene tag switched to the map; the empty scene and its background went with it.
+            Assert.Equal("TownMap", SceneManager.GetActiveScene().name);
+            Assert.False(Loaded("Empty") || Loaded("BG_Office"));
+            Assert.NotNull(GameSessionManager.Instance);
+            Assert.Equal("Vex unrolls a map of the town across his desk.", Line);
+            session.Do("click");
+            Assert.False(Story.IsShown);
+            Assert.False(Story.panel.activeSelf);
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public void ActorTagPutsTheActorOnStageBehindAFadeAndBgTagLoadsTheBackground()
+        {
+            Session session = Open("Empty");
+            // A click during the fade only finishes it.
+            session.Do("wait 0.2");
+            session.Do("click");
+            Assert.Equal("Rain drums on the cobbles of the lower town.", Line);
+            Assert.Equal(new[] { "Vex" }, DialogueStage.Instance.actorsOnStage);
+            Assert.Contains("ActorName \"Vex\"", session.Do("show"));
+            Transform actor = DialogueStage.Instance.anchor.transform.GetChild(0);
+            Assert.True(actor.gameObject.activeSelf);
+            Assert.Equal(15, actor.gameObject.layer);
+            session.Do("wait 1");
+            Assert.True(Loaded("BG_Street"));
+
+            // The same actor again starts no fade, so the click after it continues at once.
+            session.Do("click");
+            session.Do("press Choice0");
+            session.Do("click");
+            Assert.Equal("Who are you, then? Speak up.", Line);
+            Assert.Same(actor, DialogueStage.Instance.anchor.transform.GetChild(0));
+        }
+
+        [Fact]
+        public void OpenedDirectlyTheEmptySceneLoadsTheMasterSceneAndStartsItsKnot()
+        {
+            Open("Empty").Do("wait 0.5");
+            Assert.True(GameSessionManager.Instance.directSceneLoad);
+            Assert.True(Loaded("Main"));
+            Assert.Equal("Empty", SceneManager.GetActiveScene().name);
+            Assert.Single(Object.FindObjectsByType<GameSessionManager>(FindObjectsSortMode.None));
+            Assert.Equal("Rain drums on the cobbles of the lower town.", Line);
+
+            // Reached through a scene load without a knot, the initializer leaves the story alone.
+            Session session = Open("Main");
+            GameSessionManager.Instance.BeginLoadEmpty(null);
+            GameSessionManager.Instance.FinishLoadScene();
+            session.Do("wait 0.5");
+            Assert.Equal("Empty", SceneManager.GetActiveScene().name);
+            Assert.False(GameSessionManager.Instance.directSceneLoad);
+            Assert.False(Story.IsShown);
+        }
+
+        [Fact]
+        public void TokenParserSplitsATagIntoTrimmedNameAndValue()
+        {
+            var parser = new TokenParser("scene: TownMap : extra");
+            Assert.Equal("scene", parser.NextToken(':').ToString());
+            Assert.True(parser.HasNextToken());
+            Assert.Equal("TownMap : extra", parser.UntilEnd().ToString());
+            Assert.False(parser.HasNextToken());
+
+            var single = new TokenParser(" bg ");
+            Assert.Equal("bg", single.NextToken(':').ToString());
+            Assert.False(single.HasNextToken());
+
+            var empty = new TokenParser("actor:");
+            Assert.Equal("actor", empty.NextToken(':').ToString());
+            Assert.Equal("", empty.UntilEnd().ToString());
+        }
+
+        [Fact]
+        public void TagsGoOutSplitInOrderAndUnknownNamesLogErrors()
+        {
+            var tags = new List<string>();
+            var errors = new List<string>();
+            Session session = RunInk(
+                "=== Tags ===\n#  scene :  Nowhere  \n#bg: Nowhere\n#actor: Nobody\nFirst.\n" +
+                "#background: BG_Office\nSecond.\n#BG: bg_street\nThird.\n-> END\n", "Tags", tags, errors);
+
+            Assert.Equal(new[] { "scene=Nowhere", "bg=Nowhere", "actor=Nobody" }, tags);
+            Assert.Equal(3, errors.Count);
+            Assert.Contains("no build scene is named Nowhere", errors[0]);
+            Assert.Contains("no background with name Nowhere", errors[1]);
+            Assert.Contains("actor Nobody", errors[2]);
+            Assert.Empty(DialogueStage.Instance.actorsOnStage);
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
+
+            session.Do("click");
+            session.Do("wait 1.5");
+            Assert.True(Loaded("BG_Office"));
+            session.Do("click");
+            session.Do("wait 1.5");
+            Assert.True(Loaded("BG_Street") && !Loaded("BG_Office"));
+
+            // An unknown actor stops the list there.
+            DialogueStage.Instance.SetActors(new List<string> { "Vex", "Nobody", "Nola" });
+            Assert.Equal(new[] { "Vex" }, DialogueStage.Instance.actorsOnStage);
+        }
+
+        [Fact]
+        public void ChoicesFillTheSlotsAndAnInputChoiceStoresItsVariable()
+        {
+            var tags = new List<string>();
+            var errors = new List<string>();
+            Session session = RunInk(
+                "VAR who = \"\"\n=== Pick ===\nPick.\n* [Plain] -> Plain\n* [Name] #input: who -> Named\n" +
+                "=== Plain ===\nPlain.\n-> END\n=== Named ===\nHello {who}.\n-> END\n", "Pick", tags, errors);
+
+            string screen = session.Do("show");
+            Assert.Contains("Choice0 [button]\n      Label \"Plain\"", screen);
+            Assert.Contains("Choice1 [button]\n      Input [input \"\"]", screen);
+            Assert.DoesNotContain("Choice2", screen);
+            Assert.DoesNotContain("Label \"Name\"", screen);
+            // A click does not pass a choice.
+            session.Do("click");
+            Assert.Equal("Pick.", Line);
+
+            session.Do("type Ada");
+            Assert.Equal("Hello Ada.", Line);
+            Assert.DoesNotContain("Choice", session.Do("show"));
+            Assert.Empty(tags);
+            Assert.Empty(errors);
+        }
+    }
+}
