@@ -153,7 +153,7 @@ namespace Tests
             var errors = new List<string>();
             Session session = RunInk(
                 "=== Tags ===\n#  scene :  Nowhere  \n#bg: Nowhere\n#actor: Nobody\nFirst.\n" +
-                "#background: BG_Office\nSecond.\n#BG: bg_street\nThird.\n-> END\n", "Tags", tags, errors);
+                "#background: BG_Office\nSecond.\n#BG: bg_street\nThird.\n#bg: BG_Office\nFourth.\n-> END\n", "Tags", tags, errors);
 
             Assert.Equal(new[] { "scene=Nowhere", "bg=Nowhere", "actor=Nobody" }, tags);
             Assert.Equal(3, errors.Count);
@@ -169,6 +169,10 @@ namespace Tests
             session.Do("click");
             session.Do("wait 1.5");
             Assert.True(Loaded("BG_Street") && !Loaded("BG_Office"));
+            // Each switch swaps exactly one background for the next, however many came before.
+            session.Do("click");
+            session.Do("wait 1.5");
+            Assert.True(Loaded("BG_Office") && !Loaded("BG_Street"));
 
             // An unknown actor stops the list there.
             DialogueStage.Instance.SetActors(new List<string> { "Vex", "Nobody", "Nola" });

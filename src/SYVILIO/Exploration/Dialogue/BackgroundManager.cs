@@ -9,10 +9,10 @@ using SYVILIO.Meta;
 namespace SYVILIO.Exploration.Dialogue
 {
     /// <summary>
-    /// A struct held by value in BackgroundManager; its fields are filled in again before every
-    /// transition.
+    /// One instance held by BackgroundManager; its fields are filled in again before every
+    /// transition. A class, so its coroutine and director handlers act on that instance.
     /// </summary>
-    public struct BackgroundTransitionHandler
+    public class BackgroundTransitionHandler
     {
         public BackgroundManager backgroundManager;
 
@@ -134,7 +134,7 @@ namespace SYVILIO.Exploration.Dialogue
         public List<Background> backgrounds;
 
         Logger _logger;
-        BackgroundTransitionHandler _transitionHandler;
+        BackgroundTransitionHandler _transitionHandler = new BackgroundTransitionHandler();
 
         void Awake()
         {
