@@ -47,6 +47,8 @@ namespace Host
 
             Ended = false;
             EngineHost.Play(scene);
+            // Scenes loaded by the first frame (the master scene on a direct open) start before the first command.
+            EngineHost.RunFrames(FramesAfterInput);
             Ended = EngineHost.QuitRequested;
         }
 
