@@ -44,6 +44,13 @@ namespace Tests
             Assert.Empty(DialogueStage.Instance.actorsOnStage);
             Assert.Equal(1, completed);
 
+            // The skipped lines' tags still go out: a win passage's scene tag reaches the map.
+            StoryUi.Instance.SetPathString("Thymeria_1_Win");
+            session.Do("wait 0.1");
+            session.Do("type skip");
+            session.Do("wait 1");
+            Assert.Equal("TownMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
             StoryUi.Instance.gameObject.SetActive(false);
             session.Do("type skip");
             Assert.EndsWith("> skip\nError: Story not found!\n", Output);

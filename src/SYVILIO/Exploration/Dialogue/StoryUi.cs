@@ -78,11 +78,21 @@ namespace SYVILIO.Exploration.Dialogue
         }
 
         /// <summary>
-        /// Ends the shown story as if it had run out.
+        /// Ends the shown story as if it had run out: the lines up to the next choice or the end are
+        /// passed unshown, but their tags still go out, so a scene tag on the way still switches.
         /// </summary>
         public void DebugSkip()
         {
-            if (IsShown) EndStory();
+            if (!IsShown) return;
+            while (_story.canContinue)
+            {
+                _story.Continue();
+                foreach (string tag in _story.currentTags)
+                {
+                    HandleTag(tag);
+                }
+            }
+            EndStory();
         }
 
         void ContinueStory()
