@@ -15,16 +15,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private float _value;
 
-        public float minValue
-        {
-            get { return _minValue; }
-            set
-            {
-                _minValue = value;
-                this.value = _value;
-            }
-        }
-
         public float maxValue
         {
             get { return _maxValue; }

@@ -9,11 +9,7 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
 
-        /// <summary>0 until done; 0.9 while a load waits for allowSceneActivation; 1 when done.</summary>
-        public float progress => isDone ? 1f : allowSceneActivation ? 0f : 0.9f;
-
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         /// <summary>Fires once when done; a handler added after that runs at once.</summary>
         public event Action<AsyncOperation> completed

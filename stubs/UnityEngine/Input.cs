@@ -15,9 +15,7 @@ namespace UnityEngine
 
         // A click or key press is down and held within its one frame.
         public static bool GetMouseButtonDown(int button) => _buttons.Contains(button);
-        public static bool GetMouseButton(int button) => _buttons.Contains(button);
         public static bool GetKeyDown(KeyCode key) => _keys.Contains(key);
-        public static bool GetKey(KeyCode key) => _keys.Contains(key);
 
         internal static void QueueClick(int button) => _pendingButtons.Add(button);
         internal static void QueueKey(KeyCode key) => _pendingKeys.Add(key);

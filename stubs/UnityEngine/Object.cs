@@ -152,8 +152,6 @@ namespace UnityEngine
 
         public static T FindFirstObjectByType<T>() where T : Object => (T)FindAll(typeof(T), false).FirstOrDefault();
 
-        public static T FindAnyObjectByType<T>() where T : Object => FindFirstObjectByType<T>();
-
         private static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
             foreach (GameObject go in EngineHost.AllSceneObjects())

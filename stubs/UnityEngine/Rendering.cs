@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public static void SetGlobalFloat(string name, float value) => _globalFloats[name] = value;
 
-        public static float GetGlobalFloat(string name) => _globalFloats.TryGetValue(name, out float v) ? v : 0f;
-
         internal static void Reset() => _globalFloats.Clear();
     }
 
@@ -54,7 +52,6 @@ namespace UnityEngine
             set => SetColor("_Color", value);
         }
 
-        public bool HasProperty(string name) => _properties.ContainsKey(name);
         public void SetFloat(string name, float value) => _properties[name] = value;
         public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => _properties[name] = value;
@@ -74,7 +71,6 @@ namespace UnityEngine
     {
         internal Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-        public bool isEmpty => _properties.Count == 0;
         public void Clear() => _properties.Clear();
         public void SetFloat(string name, float value) => _properties[name] = value;
         public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
@@ -111,10 +107,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
 
         public bool Create() => true;
-
-        public void Release()
-        {
-        }
     }
 
     public sealed class Sprite : Object

@@ -18,11 +18,6 @@ namespace UnityEngine
         [SerializeField]
         private List<AnimationClip> _clips = new List<AnimationClip>();
 
-        public AnimationClip[] animationClips
-        {
-            get { return _clips.ToArray(); }
-        }
-
         /// <summary>Adds a clip (state) of the given length in seconds with its events.</summary>
         public AnimationClip AddClip(string name, float length, params AnimationEvent[] events)
         {

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float deltaTime => _inFixedStep ? fixedDeltaTime : _deltaTime;
         public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
-        public static float fixedTime => (float)_fixedTime;
         public static float realtimeSinceStartup => (float)_unscaledTime;
         public static float timeSinceLevelLoad => (float)(_time - _levelLoadTime);
 

@@ -16,12 +16,6 @@ namespace UnityEngine
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
-        public Vector3 localEulerAngles
-        {
-            get => m_LocalRotation.eulerAngles;
-            set => m_LocalRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 position
         {
             get => _parent == null ? m_LocalPosition : _parent.TransformPoint(m_LocalPosition);
@@ -127,9 +121,6 @@ namespace UnityEngine
             return Vector3.Scale(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition), Inverse(m_LocalScale));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         private static Vector3 Inverse(Vector3 s) =>
             new Vector3(s.x == 0f ? 0f : 1f / s.x, s.y == 0f ? 0f : 1f / s.y, s.z == 0f ? 0f : 1f / s.z);
 
@@ -193,12 +184,6 @@ namespace UnityEngine
             return _parent == null ? _gameObject._scene?.roots : null;
         }
 
-        public int GetSiblingIndex()
-        {
-            List<GameObject> roots = SiblingList(out List<Transform> siblings);
-            return siblings != null ? siblings.IndexOf(this) : roots?.IndexOf(_gameObject) ?? 0;
-        }
-
         public void SetSiblingIndex(int index)
         {
             List<GameObject> roots = SiblingList(out List<Transform> siblings);
@@ -215,7 +200,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         internal void CopyPoseFrom(Transform other)
         {
@@ -241,10 +225,7 @@ namespace UnityEngine
         [SerializeField] private Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 
         public Vector2 anchoredPosition
         {

@@ -37,8 +37,6 @@ namespace UnityEngine.Events
         protected Delegate[] Snapshot() => Listeners.ToArray();
 
         public void RemoveAllListeners() => Listeners.Clear();
-
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

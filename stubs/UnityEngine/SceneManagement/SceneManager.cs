@@ -28,7 +28,6 @@ namespace UnityEngine.SceneManagement
         public string path => Data?.path;
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data?.loaded ?? false;
-        public int rootCount => Data?.roots.Count ?? 0;
 
         /// <summary>True while the scene is loaded.</summary>
         public bool IsValid() => isLoaded;
@@ -99,7 +98,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount => _loaded.Count;
         public static int sceneCountInBuildSettings => EngineHost._buildScenes.Count;
 
         public static Scene GetActiveScene() => _active == null ? default : new Scene(_active.handle);
@@ -116,8 +114,6 @@ namespace UnityEngine.SceneManagement
         }
 
         private static void SetActive(SceneData data) => _active = data;
-
-        public static Scene GetSceneAt(int index) => new Scene(_loaded[index].handle);
 
         /// <summary>The loaded scene with that build index, else an invalid Scene.</summary>
         public static Scene GetSceneByBuildIndex(int buildIndex)
