@@ -131,11 +131,6 @@ namespace DG.Tweening
             return a + (b - a) * t;
         }
 
-        internal static Vector2 LerpVector2(Vector2 a, Vector2 b, float t)
-        {
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-
         internal static Vector3 LerpVector3(Vector3 a, Vector3 b, float t)
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);

@@ -31,18 +31,6 @@ namespace UnityEngine.Timeline
             get { return _asset; }
         }
 
-        public double start
-        {
-            get { return _start; }
-            set { _start = value; }
-        }
-
-        public double duration
-        {
-            get { return _duration; }
-            set { _duration = value; }
-        }
-
         public double end
         {
             get { return _start + _duration; }

@@ -30,9 +30,6 @@ namespace UnityEngine
             m_Keys = keys ?? Array.Empty<Keyframe>();
         }
 
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = value ?? Array.Empty<Keyframe>(); }
-        public int length => m_Keys.Length;
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);

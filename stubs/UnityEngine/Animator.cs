@@ -128,19 +128,9 @@ namespace UnityEngine
             }
         }
 
-        public void SetInteger(string name, int value)
-        {
-            SetInteger(StringToHash(name), value);
-        }
-
         public void SetInteger(int id, int value)
         {
             _ints[id] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return GetInteger(StringToHash(name));
         }
 
         public int GetInteger(int id)
@@ -168,11 +158,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
             _floats[StringToHash(name)] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return _floats.TryGetValue(StringToHash(name), out float value) ? value : 0f;
         }
 
         private void OnEnable()

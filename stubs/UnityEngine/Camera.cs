@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public float depth { get => m_Depth; set => m_Depth = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
 
         public int pixelWidth => m_TargetTexture != null ? m_TargetTexture.width : Screen.width;

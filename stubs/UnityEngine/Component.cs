@@ -15,38 +15,18 @@ namespace UnityEngine
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject?.transform;
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         internal virtual bool IsEnabledFlag => true;
-
-        public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => _gameObject.GetComponents(results);
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
-            _gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
         public void GetComponentsInChildren<T>(List<T> results) => _gameObject.GetComponentsInChildren(results);
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) =>
             _gameObject.GetComponentsInChildren(includeInactive, result);
         public T GetComponentInParent<T>(bool includeInactive = false) => _gameObject.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
-        public void GetComponentsInParent<T>(bool includeInactive, List<T> results) =>
-            _gameObject.GetComponentsInParent(includeInactive, results);
-
-        public void SendMessage(string methodName, object value = null,
-            SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            _gameObject.SendMessage(methodName, value, options);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => _gameObject.SendMessage(methodName, options);
     }
 
     public class Behaviour : Component

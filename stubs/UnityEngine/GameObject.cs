@@ -6,12 +6,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
@@ -59,7 +53,6 @@ namespace UnityEngine
             _components.Add(t);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)_components[0];
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
@@ -237,12 +230,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -268,13 +255,6 @@ namespace UnityEngine
             var list = new List<T>();
             Collect(this, includeInactive, list, true);
             return list.Count > 0 ? list[0] : default;
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            Collect(this, includeInactive, list, false, type);
-            return list.Count > 0 ? list[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -351,36 +331,11 @@ namespace UnityEngine
                 }
             }
         }
-
-        /// <summary>Calls the named method (any access, 0 or 1 parameter) on every MonoBehaviour of an active object.</summary>
-        public void SendMessage(string methodName, object value = null,
-            SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            if (activeInHierarchy)
-            {
-                foreach (Component c in _components.ToArray())
-                {
-                    if (c is MonoBehaviour && !c._destroyed)
-                    {
-                        received |= Messages.SendWithValue(c, methodName, value);
-                    }
-                }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError($"SendMessage {methodName} has no receiver!");
-            }
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
     }
 
     /// <summary>Engine messages found by name through reflection (private and base-class methods too), cached per type.</summary>
     internal static class Messages
     {
-        private static readonly Dictionary<(Type, string), MethodInfo[]> _withValue = new Dictionary<(Type, string), MethodInfo[]>();
-
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static bool Has(Component c, string name) => Find(c.GetType(), name) != null;
@@ -392,42 +347,6 @@ namespace UnityEngine
             {
                 Invoke(c, m, null);
             }
-        }
-
-        internal static bool SendWithValue(Component c, string name, object value)
-        {
-            var key = (c.GetType(), name);
-            if (!_withValue.TryGetValue(key, out MethodInfo[] candidates))
-            {
-                var list = new List<MethodInfo>();
-                for (Type t = c.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
-                {
-                    foreach (MethodInfo m in t.GetMethods(Flags))
-                    {
-                        if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
-                        {
-                            list.Add(m);
-                        }
-                    }
-                }
-                candidates = list.ToArray();
-                _withValue[key] = candidates;
-            }
-            foreach (MethodInfo m in candidates)
-            {
-                ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 0)
-                {
-                    Invoke(c, m, null);
-                    return true;
-                }
-                if (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))
-                {
-                    Invoke(c, m, new[] { value });
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static void Invoke(Component c, MethodInfo m, object[] args)

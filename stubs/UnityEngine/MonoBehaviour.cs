@@ -31,8 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine) => CoroutineRunner.Stop(this, routine);
-
         public void StopAllCoroutines() => CoroutineRunner.Stop(this, null);
     }
 

@@ -41,8 +41,6 @@ namespace UnityEngine
             }
         }
 
-        internal string _rawName { get => _name; set => _name = value; }
-
         public int GetInstanceID() => _instanceId;
 
         public override string ToString() => $"{name} ({GetType().FullName})";
@@ -87,8 +85,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineHost.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target) => EngineHost.DontDestroyOnLoad(target);
 
         /// <summary>Copy of a shallow non-GameObject asset (materials, textures...).</summary>
@@ -101,28 +97,11 @@ namespace UnityEngine
         }
 
         // Instantiate: the clone keeps the original's world pose unless a pose or parent is given.
-        public static Object Instantiate(Object original) => Cloning.Instantiate(original, null, true, null, null);
-
-        public static Object Instantiate(Object original, Transform parent) =>
-            Cloning.Instantiate(original, parent, false, null, null);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Cloning.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Cloning.Instantiate(original, null, true, position, rotation);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Cloning.Instantiate(original, parent, true, position, rotation);
-
         public static T Instantiate<T>(T original) where T : Object =>
             (T)Cloning.Instantiate(original, null, true, null, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             (T)Cloning.Instantiate(original, parent, false, null, null);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Cloning.Instantiate(original, parent, worldPositionStays, null, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Cloning.Instantiate(original, null, true, position, rotation);

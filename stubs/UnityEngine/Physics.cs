@@ -6,7 +6,6 @@ namespace UnityEngine
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private bool m_IsTrigger;
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
     }
 
@@ -14,9 +13,6 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3 m_Center;
         [SerializeField] private Vector3 m_Size = Vector3.one;
-
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Size; set => m_Size = value; }
     }
 
     /// <summary>Its rotation (degrees about z) is the transform's.</summary>

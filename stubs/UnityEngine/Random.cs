@@ -7,9 +7,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) => _rng = new System.Random(seed);
 
-        /// <summary>Float in [0, 1].</summary>
-        public static float value => (float)_rng.NextDouble();
-
         /// <summary>Both ends inclusive.</summary>
         public static float Range(float minInclusive, float maxInclusive) =>
             minInclusive + (maxInclusive - minInclusive) * (float)_rng.NextDouble();

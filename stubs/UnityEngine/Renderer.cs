@@ -8,25 +8,9 @@ namespace UnityEngine
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material m_Material;
         private Dictionary<string, object> _block = new Dictionary<string, object>();
-        private Material _instanced;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
-
-        /// <summary>This renderer's own copy of its material, made on first use.</summary>
-        public Material material
-        {
-            get
-            {
-                if (m_Material != null && m_Material != _instanced)
-                {
-                    m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" };
-                    _instanced = m_Material;
-                }
-                return m_Material;
-            }
-            set => m_Material = value;
-        }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest)
         {
@@ -47,6 +31,5 @@ namespace UnityEngine
         [SerializeField] private Color m_Color = Color.white;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's rendering assets (Unity engine): Shader, Material, MaterialPropertyBlock, textures, Sprite, TextAsset.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -46,17 +45,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get => GetColor("_Color");
-            set => SetColor("_Color", value);
-        }
-
-        public void SetFloat(string name, float value) => _properties[name] = value;
-        public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public void SetColor(string name, Color value) => _properties[name] = value;
-        public Color GetColor(string name) => _properties.TryGetValue(name, out object v) && v is Color c ? c : default;
-
         /// <summary>Shader property lists are not modelled: every property of mat is copied.</summary>
         public void CopyMatchingPropertiesFromMaterial(Material mat)
         {
@@ -71,9 +59,7 @@ namespace UnityEngine
     {
         internal Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-        public void Clear() => _properties.Clear();
         public void SetFloat(string name, float value) => _properties[name] = value;
-        public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => _properties[name] = value;
         public Color GetColor(string name) => _properties.TryGetValue(name, out object v) && v is Color c ? c : default;
     }
@@ -105,8 +91,6 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-
-        public bool Create() => true;
     }
 
     public sealed class Sprite : Object
@@ -127,7 +111,6 @@ namespace UnityEngine
         }
 
         public string text => _text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(_text);
         public override string ToString() => _text;
     }
 }

@@ -106,11 +106,6 @@ namespace UnityEngine
         [SerializeField]
         private List<AnimationEvent> _events = new List<AnimationEvent>();
 
-        public AnimationEvent[] events
-        {
-            get { return _events.ToArray(); }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
             // Kept sorted by time so playback fires them in order.
@@ -158,13 +153,6 @@ namespace UnityEngine
         {
             this.time = time;
             this.functionName = functionName;
-        }
-
-        public AnimationEvent(float time, string functionName, string stringParameter)
-        {
-            this.time = time;
-            this.functionName = functionName;
-            this.stringParameter = stringParameter;
         }
     }
 }

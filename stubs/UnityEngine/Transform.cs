@@ -79,30 +79,6 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Child by name, or by a "a/b/c" path.</summary>
-        public Transform Find(string n)
-        {
-            Transform current = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in current._children)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (next == null)
-                {
-                    return null;
-                }
-                current = next;
-            }
-            return current;
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             for (Transform t = this; t != null; t = t._parent)

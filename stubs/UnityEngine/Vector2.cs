@@ -20,7 +20,6 @@ namespace UnityEngine
         public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
         public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
 
         public float sqrMagnitude => x * x + y * y;
@@ -34,8 +33,6 @@ namespace UnityEngine
                 return m > 1E-05f ? this / m : zero;
             }
         }
-
-        public void Normalize() => this = normalized;
 
         public static float Dot(Vector2 lhs, Vector2 rhs) => lhs.x * rhs.x + lhs.y * rhs.y;
         public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
@@ -105,22 +102,13 @@ namespace UnityEngine
         public int y { get => m_Y; set => m_Y = value; }
 
         public static Vector2Int zero => new Vector2Int(0, 0);
-        public static Vector2Int one => new Vector2Int(1, 1);
         public static Vector2Int up => new Vector2Int(0, 1);
         public static Vector2Int down => new Vector2Int(0, -1);
         public static Vector2Int left => new Vector2Int(-1, 0);
         public static Vector2Int right => new Vector2Int(1, 0);
 
-        public int sqrMagnitude => m_X * m_X + m_Y * m_Y;
-        public float magnitude => (float)Math.Sqrt(sqrMagnitude);
-
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.m_X + b.m_X, a.m_Y + b.m_Y);
         public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.m_X - b.m_X, a.m_Y - b.m_Y);
-        public static Vector2Int operator -(Vector2Int a) => new Vector2Int(-a.m_X, -a.m_Y);
-        public static Vector2Int operator *(Vector2Int a, Vector2Int b) => new Vector2Int(a.m_X * b.m_X, a.m_Y * b.m_Y);
-        public static Vector2Int operator *(Vector2Int a, int d) => new Vector2Int(a.m_X * d, a.m_Y * d);
-        public static Vector2Int operator *(int d, Vector2Int a) => new Vector2Int(a.m_X * d, a.m_Y * d);
-        public static Vector2Int operator /(Vector2Int a, int d) => new Vector2Int(a.m_X / d, a.m_Y / d);
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.m_X == b.m_X && a.m_Y == b.m_Y;
         public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
 

@@ -23,9 +23,7 @@ namespace UnityEngine.SceneManagement
 
         internal SceneData Data => SceneData.Get(m_Handle);
 
-        public int handle => m_Handle;
         public string name => Data?.name;
-        public string path => Data?.path;
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data?.loaded ?? false;
 
@@ -34,17 +32,6 @@ namespace UnityEngine.SceneManagement
 
         public GameObject[] GetRootGameObjects() => Data?.roots.ToArray() ?? Array.Empty<GameObject>();
 
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            if (Data != null)
-            {
-                rootGameObjects.AddRange(Data.roots);
-            }
-        }
-
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
         public override bool Equals(object other) => other is Scene s && Equals(s);
         public override int GetHashCode() => m_Handle;
@@ -156,9 +143,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
             LoadSceneAsync(sceneBuildIndex, mode);
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
-            LoadSceneAsync(sceneName, mode);
-
         /// <summary>Loads at the end of the frame it was asked in (or once allowSceneActivation turns true).</summary>
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -172,20 +156,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            int index = EngineHost.BuildIndexOf(sceneName);
-            if (index < 0)
-            {
-                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it is not in the build settings.");
-                return null;
-            }
-            return LoadSceneAsync(index, mode);
-        }
-
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 
         /// <summary>Unloads at the end of the frame; null when the scene is not loaded.</summary>
         public static AsyncOperation UnloadSceneAsync(Scene scene)
