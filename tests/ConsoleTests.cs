@@ -57,6 +57,20 @@ namespace Tests
         }
 
         [Fact]
+        public void WinKillsEveryNonPlayerUnitAndTheCombatIsWon()
+        {
+            Session session = OpenConsole("thymeria-1");
+            session.Do("type win");
+            Assert.EndsWith("> win\nKilled all non-player enemies\n", Output);
+            var combat = UnityEngine.Object.FindObjectOfType<SYVILIO.Combat.CombatEncounterModel>();
+            foreach (var unit in combat.map.units)
+            {
+                Assert.Equal(unit.unit.faction != "player", unit.unit.actor.health.isDead);
+            }
+            Assert.Equal(SYVILIO.Combat.CombatOutcome.Won, combat.combatOutcome.value);
+        }
+
+        [Fact]
         public void WinOutsideACombatSaysNotInCombat()
         {
             Session session = OpenConsole("Main");
