@@ -1,8 +1,7 @@
-// Stand-in for Ink.Runtime Story, Choice, VariablesState and StoryException (ink runtime): runs a small subset of ink source, written from the game's callers.
+// Stand-in for the ink runtime (Ink.Runtime Story, Choice, VariablesState, StoryException), written from the game's callers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Ink.Runtime
@@ -24,12 +23,12 @@ namespace Ink.Runtime
         public List<string> tags;
     }
 
-    /// <summary>The story's global variables (VAR), read and written by name.</summary>
+    // The story's VAR globals, by name.
     public class VariablesState
     {
         internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        /// <summary>Null for an unknown name; setting one that no VAR declares throws, as in ink.</summary>
+        // Null for an unknown name; setting a name no VAR declares throws, as in ink.
         public object this[string variableName]
         {
             get
@@ -48,78 +47,58 @@ namespace Ink.Runtime
         }
     }
 
-    /// <summary>
-    /// Reads ink SOURCE (not compiled JSON), this subset: knots `=== name ===` and stitches
-    /// `= name`; text lines with trailing `#tag`s and an optional `-> target`; `# tag` lines, which
-    /// belong to the next line of text; choices `* text`, `* [text]`, `* a [b] c` (shown a b,
-    /// output a c), `+` for sticky ones, with `#tag`s and `-> target` on the line and any lines
-    /// below them as their body up to the next choice, a gather `- ` or the knot's end; diverts
-    /// `-> knot`, `-> knot.stitch`, `-> END`/`-> DONE`; `VAR`/`CONST name = value`; `{name}` in
-    /// text; `~ name = a + b - c` (`+=`, `-=`, `temp` too); `//` and `/* */` comments. Reaching the
-    /// end of a knot ends the story. Anything else is not understood: a `{` other than `{name}`
-    /// makes the constructor throw.
-    /// </summary>
+    // Reads this subset of ink source, one statement a line:
+    //   VAR name = value           "text", a number, true or false
+    //   === knot ===
+    //   # tag                      applies to the next text line
+    //   Text, {name} of a VAR, trailing #tags
+    //   * [Choice] #tags -> knot   * once-only, + sticky; a knot's choices come last
+    //   -> knot  or  -> END        last in its knot
+    // Anything else throws a StoryException naming the line.
     public class Story
     {
-        private enum Op
+        private sealed class Line
         {
-            Text,
-            Tag,
-            Divert,
-            Jump,
-            Assign,
-            Choices,
-            End,
+            public string text;
+            public List<string> tags;
+            public int number;
         }
 
         private sealed class ChoiceDef
         {
-            public int id;
-            public string display;
-            public List<string> tags;
-            public bool sticky;
-            public int body;
-        }
-
-        private sealed class Instr
-        {
-            public Op op;
             public string text;
             public List<string> tags;
             public string target;
-            public string scope;
-            public int jump;
-            public List<ChoiceDef> choices;
-            public string variable;
-            public string expression;
-            public int line;
+            public bool sticky;
+            public int number;
         }
 
-        private const int StepLimit = 100000;
-        private static readonly Regex DivertPattern = new Regex(@"->\s*([A-Za-z_][A-Za-z0-9_]*(?:\.[A-Za-z_][A-Za-z0-9_]*)?)");
-        private static readonly Regex InterpolationPattern = new Regex(@"\{([^{}]*)\}");
-        private static readonly Regex IdentifierPattern = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
+        private sealed class Knot
+        {
+            public string name;
+            public List<Line> lines = new List<Line>();
+            public List<ChoiceDef> choices = new List<ChoiceDef>();
+            public string divert;
+            public int divertNumber;
+        }
 
-        private readonly List<Instr> _instrs = new List<Instr>();
-        private readonly Dictionary<string, int> _knots = new Dictionary<string, int>();
-        private readonly HashSet<int> _chosen = new HashSet<int>();
+        private static readonly Regex NamePattern = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
+        private static readonly Regex VariablePattern = new Regex(@"\{([A-Za-z_][A-Za-z0-9_]*)\}");
+
+        private readonly Dictionary<string, Knot> _knots = new Dictionary<string, Knot>();
         private readonly VariablesState _variables = new VariablesState();
-        private int _pointer;
+        private readonly HashSet<ChoiceDef> _chosen = new HashSet<ChoiceDef>();
+        private readonly string[] _source;
+        private Knot _knot;
+        private int _next;
         private List<string> _currentTags = new List<string>();
         private List<Choice> _currentChoices = new List<Choice>();
         private List<ChoiceDef> _offered = new List<ChoiceDef>();
 
-        // Parser state.
-        private string _knot;
-        private int _sectionStart;
-        private Instr _block;
-        private readonly List<Instr> _blockJumps = new List<Instr>();
-        private int _lineNumber;
-
         public Story(string inkSource)
         {
-            Parse(inkSource ?? string.Empty);
-            _pointer = 0;
+            _source = (inkSource ?? string.Empty).Split('\n');
+            _knot = Parse();
             Settle();
         }
 
@@ -128,71 +107,34 @@ namespace Ink.Runtime
             get { return _variables; }
         }
 
-        /// <summary>True while a line of text (or tags) comes before the next choices or the end.</summary>
+        // True while a line of text comes before the choices or the end.
         public bool canContinue
         {
-            get { return HasOutputAhead(); }
+            get { return _knot != null && _next < _knot.lines.Count; }
         }
 
-        /// <summary>Tags of the line returned by the last Continue.</summary>
+        // Tags of the line the last Continue returned.
         public List<string> currentTags
         {
             get { return _currentTags; }
         }
 
-        /// <summary>The choices offered once the story has run up to them.</summary>
         public List<Choice> currentChoices
         {
             get { return _currentChoices; }
         }
 
-        /// <summary>Runs to the next line of text and returns it with "\n".</summary>
+        // Returns the next line of text with "\n".
         public string Continue()
         {
-            if (!HasOutputAhead())
+            if (!canContinue)
             {
                 throw new StoryException("Can't continue - should check canContinue before calling Continue");
             }
 
-            List<string> tags = new List<string>();
-            string text = null;
-            for (int steps = 0; text == null; steps++)
-            {
-                CheckSteps(steps);
-                Instr instr = _instrs[_pointer];
-                switch (instr.op)
-                {
-                    case Op.Text:
-                        text = Interpolate(instr.text);
-                        tags.AddRange(instr.tags);
-                        _pointer++;
-                        break;
-                    case Op.Tag:
-                        tags.Add(instr.text);
-                        _pointer++;
-                        break;
-                    case Op.Choices:
-                        if (Available(instr).Count == 0)
-                        {
-                            _pointer = instr.jump;
-                        }
-                        else
-                        {
-                            // Tags standing just before the choices make an empty line of their own.
-                            text = string.Empty;
-                        }
-
-                        break;
-                    case Op.End:
-                        text = string.Empty;
-                        break;
-                    default:
-                        Step(instr);
-                        break;
-                }
-            }
-
-            _currentTags = tags;
+            Line line = _knot.lines[_next++];
+            _currentTags = new List<string>(line.tags);
+            string text = Interpolate(line.text);
             Settle();
             return text + "\n";
         }
@@ -207,549 +149,295 @@ namespace Ink.Runtime
             ChoiceDef choice = _offered[choiceIdx];
             if (!choice.sticky)
             {
-                _chosen.Add(choice.id);
+                _chosen.Add(choice);
             }
 
-            _pointer = choice.body;
+            Enter(choice.target);
             Settle();
         }
 
-        /// <summary>Jumps to a knot ("name") or stitch ("knot.stitch").</summary>
         public void ChoosePathString(string path)
         {
-            if (path == null || !_knots.TryGetValue(path, out int start))
+            if (path == null || !_knots.ContainsKey(path))
             {
                 throw new StoryException($"Content at path not found: {path}");
             }
 
-            _pointer = start;
+            Enter(path);
             Settle();
         }
 
         // ---- running ----
 
-        private bool HasOutputAhead()
+        private void Enter(string target)
         {
-            int pointer = _pointer;
-            for (int steps = 0; ; steps++)
-            {
-                CheckSteps(steps);
-                Instr instr = _instrs[pointer];
-                switch (instr.op)
-                {
-                    case Op.Text:
-                    case Op.Tag:
-                        return true;
-                    case Op.Assign:
-                        pointer++;
-                        break;
-                    case Op.Jump:
-                        pointer = instr.jump;
-                        break;
-                    case Op.Divert:
-                        pointer = Resolve(instr);
-                        break;
-                    case Op.Choices:
-                        if (Available(instr).Count > 0)
-                        {
-                            return false;
-                        }
-
-                        pointer = instr.jump;
-                        break;
-                    default:
-                        return false;
-                }
-            }
+            _knot = target == "END" ? null : _knots[target];
+            _next = 0;
         }
 
-        /// <summary>
-        /// When no more text comes before the choices or the end, runs the assignments and diverts
-        /// up to them and offers the choices, as ink does on reaching a choice point.
-        /// </summary>
+        // Past a knot's last line: follows its divert, or offers its choices not yet taken.
         private void Settle()
         {
             _offered = new List<ChoiceDef>();
             _currentChoices = new List<Choice>();
-            if (HasOutputAhead())
+            for (int hops = 0; _knot != null && _next == _knot.lines.Count && _knot.divert != null; hops++)
+            {
+                if (hops > _knots.Count)
+                {
+                    throw new StoryException($"the diverts from knot {_knot.name} loop without any text");
+                }
+
+                Enter(_knot.divert);
+            }
+
+            if (canContinue || _knot == null)
             {
                 return;
             }
 
-            for (int steps = 0; ; steps++)
+            foreach (ChoiceDef choice in _knot.choices)
             {
-                CheckSteps(steps);
-                Instr instr = _instrs[_pointer];
-                if (instr.op == Op.End)
+                if (choice.sticky || !_chosen.Contains(choice))
                 {
-                    return;
+                    _currentChoices.Add(new Choice { text = Interpolate(choice.text), index = _offered.Count, tags = new List<string>(choice.tags) });
+                    _offered.Add(choice);
                 }
-
-                if (instr.op == Op.Choices)
-                {
-                    _offered = Available(instr);
-                    if (_offered.Count == 0)
-                    {
-                        _pointer = instr.jump;
-                        continue;
-                    }
-
-                    for (int i = 0; i < _offered.Count; i++)
-                    {
-                        _currentChoices.Add(new Choice { text = Interpolate(_offered[i].display), index = i, tags = new List<string>(_offered[i].tags) });
-                    }
-
-                    return;
-                }
-
-                Step(instr);
-            }
-        }
-
-        private void Step(Instr instr)
-        {
-            switch (instr.op)
-            {
-                case Op.Assign:
-                    _variables.values[instr.variable] = Evaluate(instr.expression, instr.line);
-                    _pointer++;
-                    break;
-                case Op.Jump:
-                    _pointer = instr.jump;
-                    break;
-                case Op.Divert:
-                    _pointer = Resolve(instr);
-                    break;
-                default:
-                    _pointer++;
-                    break;
-            }
-        }
-
-        private List<ChoiceDef> Available(Instr block)
-        {
-            List<ChoiceDef> available = new List<ChoiceDef>();
-            foreach (ChoiceDef choice in block.choices)
-            {
-                if (choice.sticky || !_chosen.Contains(choice.id))
-                {
-                    available.Add(choice);
-                }
-            }
-
-            return available;
-        }
-
-        private int Resolve(Instr divert)
-        {
-            if (divert.scope != null && _knots.TryGetValue(divert.scope + "." + divert.target, out int stitch))
-            {
-                return stitch;
-            }
-
-            if (_knots.TryGetValue(divert.target, out int knot))
-            {
-                return knot;
-            }
-
-            throw new StoryException($"line {divert.line}: divert target not found: -> {divert.target}");
-        }
-
-        private static void CheckSteps(int steps)
-        {
-            if (steps > StepLimit)
-            {
-                throw new StoryException("the story loops through diverts without any text");
             }
         }
 
         private string Interpolate(string text)
         {
-            return InterpolationPattern.Replace(text, match => Format(_variables[match.Groups[1].Value.Trim()]));
+            return VariablePattern.Replace(text, match => Format(_variables[match.Groups[1].Value]));
         }
 
         private static string Format(object value)
         {
-            switch (value)
+            if (value is bool flag)
             {
-                case null:
-                    return string.Empty;
-                case bool flag:
-                    return flag ? "true" : "false";
-                case IFormattable formattable:
-                    return formattable.ToString(null, CultureInfo.InvariantCulture);
-                default:
-                    return value.ToString();
-            }
-        }
-
-        /// <summary>Operands (numbers, "strings", true/false, variables) joined by + and -.</summary>
-        private object Evaluate(string expression, int line)
-        {
-            object result = null;
-            char op = '+';
-            int start = 0;
-            bool inString = false;
-            for (int i = 0; i <= expression.Length; i++)
-            {
-                bool atEnd = i == expression.Length;
-                if (!atEnd && expression[i] == '"')
-                {
-                    inString = !inString;
-                    continue;
-                }
-
-                if (!atEnd && (inString || (expression[i] != '+' && expression[i] != '-') || expression.Substring(start, i - start).Trim().Length == 0))
-                {
-                    continue;
-                }
-
-                object operand = Operand(expression.Substring(start, i - start).Trim(), line);
-                result = result == null ? operand : Combine(result, op, operand, line);
-                if (!atEnd)
-                {
-                    op = expression[i];
-                    start = i + 1;
-                }
+                return flag ? "true" : "false";
             }
 
-            return result;
-        }
-
-        private object Operand(string token, int line)
-        {
-            if (token.Length >= 2 && token[0] == '"' && token[token.Length - 1] == '"')
-            {
-                return token.Substring(1, token.Length - 2);
-            }
-
-            if (token == "true" || token == "false")
-            {
-                return token == "true";
-            }
-
-            if (int.TryParse(token, NumberStyles.Integer, CultureInfo.InvariantCulture, out int integer))
-            {
-                return integer;
-            }
-
-            if (float.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
-            {
-                return number;
-            }
-
-            if (IdentifierPattern.IsMatch(token) && _variables.values.TryGetValue(token, out object value))
-            {
-                return value;
-            }
-
-            throw new StoryException($"line {line}: cannot evaluate '{token}'");
-        }
-
-        private static object Combine(object a, char op, object b, int line)
-        {
-            if (a is string || b is string)
-            {
-                if (op == '+')
-                {
-                    return Format(a) + Format(b);
-                }
-
-                throw new StoryException($"line {line}: cannot subtract strings");
-            }
-
-            if (a is int x && b is int y)
-            {
-                return op == '+' ? x + y : x - y;
-            }
-
-            float fa = Convert.ToSingle(a, CultureInfo.InvariantCulture);
-            float fb = Convert.ToSingle(b, CultureInfo.InvariantCulture);
-            return op == '+' ? fa + fb : fa - fb;
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         // ---- parsing ----
 
-        private void Parse(string source)
+        // Reads the knots and VARs; returns the content before the first knot.
+        private Knot Parse()
         {
-            source = Regex.Replace(source, @"/\*.*?\*/", match => new string('\n', match.Value.Split('\n').Length - 1), RegexOptions.Singleline);
-            string[] lines = source.Split('\n');
-            _knot = null;
-            _sectionStart = 0;
-            for (int i = 0; i < lines.Length; i++)
+            Knot root = new Knot { name = "(top)" };
+            Knot knot = root;
+            List<string> tags = new List<string>();
+            int tagNumber = 0;
+            for (int number = 1; number <= _source.Length; number++)
             {
-                _lineNumber = i + 1;
-                string line = lines[i];
-                int comment = line.IndexOf("//", StringComparison.Ordinal);
-                if (comment >= 0)
+                string line = _source[number - 1].Trim();
+                if (line.Length == 0)
                 {
-                    line = line.Substring(0, comment);
+                    continue;
                 }
 
-                ParseLine(line.Trim());
+                if (line[0] == '#')
+                {
+                    tagNumber = tags.Count == 0 ? number : tagNumber;
+                    tags.AddRange(Tags(line.Split('#')));
+                    continue;
+                }
+
+                bool isText = !line.StartsWith("==") && !line.StartsWith("VAR ") && !line.StartsWith("->") && line[0] != '*' && line[0] != '+';
+                if (tags.Count > 0 && !isText)
+                {
+                    throw Error(tagNumber, "a tag line must be followed by a line of text");
+                }
+
+                if (line.StartsWith("=="))
+                {
+                    string name = line.Trim('=', ' ', '\t');
+                    if (!NamePattern.IsMatch(name) || _knots.ContainsKey(name))
+                    {
+                        throw Error(number, "a knot needs a new name: === name ===");
+                    }
+
+                    knot = new Knot { name = name };
+                    _knots[name] = knot;
+                }
+                else if (line.StartsWith("VAR "))
+                {
+                    ParseVar(line.Substring(4), number);
+                }
+                else if (knot.divert != null)
+                {
+                    throw Error(number, "nothing may follow the divert that ends a knot");
+                }
+                else if (line[0] == '*' || line[0] == '+')
+                {
+                    knot.choices.Add(ParseChoice(line, number));
+                }
+                else if (knot.choices.Count > 0)
+                {
+                    throw Error(number, "only more choices may follow a knot's choices");
+                }
+                else if (line.StartsWith("->"))
+                {
+                    knot.divert = Target(line.Substring(2), number);
+                    knot.divertNumber = number;
+                }
+                else if (line[0] == '~' || line[0] == '-' || line[0] == '=' || line.StartsWith("//") || line.StartsWith("/*") || line.StartsWith("CONST ") || line.Contains("->"))
+                {
+                    throw Error(number, "not in the ink subset this stand-in reads");
+                }
+                else
+                {
+                    string[] parts = line.Split('#');
+                    tags.AddRange(Tags(parts));
+                    knot.lines.Add(new Line { text = parts[0].Trim(), tags = tags, number = number });
+                    tags = new List<string>();
+                }
             }
 
-            CloseSection();
-            Validate();
+            if (tags.Count > 0)
+            {
+                throw Error(tagNumber, "a tag line must be followed by a line of text");
+            }
+
+            Validate(root);
+            foreach (Knot each in _knots.Values)
+            {
+                Validate(each);
+            }
+
+            return root;
         }
 
-        private void ParseLine(string line)
+        // `* [text] #tags -> knot`, with `+` for a sticky choice.
+        private ChoiceDef ParseChoice(string line, int number)
         {
-            if (line.Length == 0 || line.StartsWith("INCLUDE ", StringComparison.Ordinal) || line.StartsWith("EXTERNAL ", StringComparison.Ordinal) || line.StartsWith("TODO", StringComparison.Ordinal))
+            int open = line.IndexOf('[');
+            int close = line.IndexOf(']');
+            int arrow = line.IndexOf("->", StringComparison.Ordinal);
+            if (open < 0 || close < open || arrow < close || line.Substring(1, open - 1).Trim().Length > 0)
             {
-                return;
+                throw Error(number, "a choice reads * [text] #tags -> knot");
             }
 
-            if (line.StartsWith("==", StringComparison.Ordinal))
+            string between = line.Substring(close + 1, arrow - close - 1).Trim();
+            if (between.Length > 0 && between[0] != '#')
             {
-                CloseSection();
-                _knot = line.Trim('=', ' ', '\t');
-                _knots[_knot] = _instrs.Count;
-                _sectionStart = _instrs.Count;
+                throw Error(number, "a choice reads * [text] #tags -> knot");
             }
-            else if (line[0] == '=')
-            {
-                // A knot with no content of its own starts at its first stitch.
-                if (_instrs.Count > _sectionStart || _block != null)
-                {
-                    CloseSection();
-                }
 
-                string stitch = line.Trim('=', ' ', '\t');
-                _knots[_knot == null ? stitch : _knot + "." + stitch] = _instrs.Count;
-                _sectionStart = _instrs.Count;
-            }
-            else if (line.StartsWith("VAR ", StringComparison.Ordinal) || line.StartsWith("CONST ", StringComparison.Ordinal))
+            return new ChoiceDef
             {
-                string declaration = line.Substring(line.IndexOf(' ') + 1);
-                int equals = declaration.IndexOf('=');
-                if (equals < 0)
-                {
-                    throw Error("a VAR needs a value");
-                }
+                text = line.Substring(open + 1, close - open - 1).Trim(),
+                tags = Tags(between.Split('#')),
+                target = Target(line.Substring(arrow + 2), number),
+                sticky = line[0] == '+',
+                number = number,
+            };
+        }
 
-                _variables.values[declaration.Substring(0, equals).Trim()] = Evaluate(declaration.Substring(equals + 1).Trim(), _lineNumber);
-            }
-            else if (line[0] == '~')
+        private void ParseVar(string declaration, int number)
+        {
+            int equals = declaration.IndexOf('=');
+            string name = equals < 0 ? string.Empty : declaration.Substring(0, equals).Trim();
+            string value = declaration.Substring(equals + 1).Trim();
+            if (!NamePattern.IsMatch(name))
             {
-                ParseAssignment(line.Substring(1).Trim());
+                throw Error(number, "a VAR reads VAR name = value");
             }
-            else if (line[0] == '*' || line[0] == '+')
+
+            if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"')
             {
-                ParseChoice(line);
+                _variables.values[name] = value.Substring(1, value.Length - 2);
             }
-            else if (line[0] == '-' && !line.StartsWith("->", StringComparison.Ordinal))
+            else if (value == "true" || value == "false")
             {
-                CloseBlock();
-                ParseLine(line.TrimStart('-', ' ', '\t'));
+                _variables.values[name] = value == "true";
+            }
+            else if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int integer))
+            {
+                _variables.values[name] = integer;
+            }
+            else if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float real))
+            {
+                _variables.values[name] = real;
             }
             else
             {
-                ParseContent(line);
+                throw Error(number, "a VAR value must be \"text\", a number, true or false");
             }
         }
 
-        private void ParseAssignment(string statement)
+        // The trimmed, non-empty tags of "text #a #b" split on '#' (the first part is not a tag).
+        private static List<string> Tags(string[] parts)
         {
-            if (statement.StartsWith("temp ", StringComparison.Ordinal))
-            {
-                statement = statement.Substring(5).Trim();
-            }
-
-            int equals = statement.IndexOf('=');
-            if (equals <= 0)
-            {
-                throw Error("expected `~ name = value`");
-            }
-
-            string variable = statement.Substring(0, equals).Trim();
-            string expression = statement.Substring(equals + 1).Trim();
-            char last = variable[variable.Length - 1];
-            if (last == '+' || last == '-')
-            {
-                variable = variable.Substring(0, variable.Length - 1).Trim();
-                expression = variable + " " + last + " " + expression;
-            }
-
-            Emit(new Instr { op = Op.Assign, variable = variable, expression = expression });
-        }
-
-        private void ParseChoice(string line)
-        {
-            int markers = 0;
-            while (markers < line.Length && (line[markers] == '*' || line[markers] == '+' || char.IsWhiteSpace(line[markers])))
-            {
-                markers++;
-            }
-
-            bool sticky = line[0] == '+';
-            SplitLine(line.Substring(markers), out string text, out List<string> tags, out string divert);
-            string display = text;
-            string output = text;
-            int open = text.IndexOf('[');
-            int close = text.IndexOf(']');
-            if (open >= 0 && close > open)
-            {
-                string before = text.Substring(0, open);
-                string inside = text.Substring(open + 1, close - open - 1);
-                string after = text.Substring(close + 1);
-                display = Collapse(before + inside);
-                output = Collapse(before + after);
-            }
-
-            if (_block == null)
-            {
-                _block = Emit(new Instr { op = Op.Choices, choices = new List<ChoiceDef>() });
-            }
-            else
-            {
-                _blockJumps.Add(Emit(new Instr { op = Op.Jump }));
-            }
-
-            _block.choices.Add(new ChoiceDef { id = _instrs.Count, display = display, tags = tags, sticky = sticky, body = _instrs.Count });
-            if (output.Length > 0)
-            {
-                Emit(new Instr { op = Op.Text, text = output, tags = new List<string>() });
-            }
-
-            EmitDivert(divert);
-        }
-
-        private void ParseContent(string line)
-        {
-            SplitLine(line, out string text, out List<string> tags, out string divert);
-            if (text.Length > 0)
-            {
-                Emit(new Instr { op = Op.Text, text = text, tags = tags });
-            }
-            else
-            {
-                foreach (string tag in tags)
-                {
-                    Emit(new Instr { op = Op.Tag, text = tag });
-                }
-            }
-
-            EmitDivert(divert);
-        }
-
-        private void SplitLine(string line, out string text, out List<string> tags, out string divert)
-        {
-            divert = null;
-            Match match = DivertPattern.Match(line);
-            if (match.Success)
-            {
-                divert = match.Groups[1].Value;
-                line = line.Remove(match.Index, match.Length);
-            }
-            else if (line.Contains("->"))
-            {
-                throw Error("a divert needs a target");
-            }
-
-            string[] parts = line.Split('#');
-            text = Collapse(parts[0]);
-            tags = new List<string>();
+            List<string> tags = new List<string>();
             for (int i = 1; i < parts.Length; i++)
             {
-                string tag = parts[i].Trim();
-                if (tag.Length > 0)
+                if (parts[i].Trim().Length > 0)
                 {
-                    tags.Add(tag);
+                    tags.Add(parts[i].Trim());
                 }
             }
+
+            return tags;
         }
 
-        private void EmitDivert(string target)
+        private string Target(string target, int number)
         {
-            if (target == null)
+            target = target.Trim();
+            if (!NamePattern.IsMatch(target))
             {
-                return;
+                throw Error(number, "a divert reads -> knot or -> END");
             }
 
-            if (target == "END" || target == "DONE")
+            return target;
+        }
+
+        // Diverts reach a knot or END; {name} in text names a VAR.
+        private void Validate(Knot knot)
+        {
+            CheckTarget(knot.divert, knot.divertNumber);
+            foreach (Line line in knot.lines)
             {
-                Emit(new Instr { op = Op.End });
+                CheckText(line.text, line.number);
             }
-            else
+
+            foreach (ChoiceDef choice in knot.choices)
             {
-                Emit(new Instr { op = Op.Divert, target = target, scope = _knot });
+                CheckText(choice.text, choice.number);
+                CheckTarget(choice.target, choice.number);
             }
         }
 
-        private Instr Emit(Instr instr)
+        private void CheckTarget(string target, int number)
         {
-            instr.line = _lineNumber;
-            _instrs.Add(instr);
-            return instr;
-        }
-
-        /// <summary>Ends the open choices: every choice body goes on after them.</summary>
-        private void CloseBlock()
-        {
-            if (_block == null)
+            if (target != null && target != "END" && !_knots.ContainsKey(target))
             {
-                return;
+                throw Error(number, $"divert target not found: -> {target}");
             }
-
-            _blockJumps.Add(Emit(new Instr { op = Op.Jump }));
-            foreach (Instr jump in _blockJumps)
-            {
-                jump.jump = _instrs.Count;
-            }
-
-            _block.jump = _instrs.Count;
-            _block = null;
-            _blockJumps.Clear();
         }
 
-        private void CloseSection()
+        private void CheckText(string text, int number)
         {
-            CloseBlock();
-            Emit(new Instr { op = Op.End });
-        }
-
-        private void Validate()
-        {
-            foreach (Instr instr in _instrs)
+            foreach (Match match in VariablePattern.Matches(text))
             {
-                if (instr.op == Op.Divert)
+                if (!_variables.values.ContainsKey(match.Groups[1].Value))
                 {
-                    Resolve(instr);
-                }
-
-                List<string> texts = new List<string>();
-                if (instr.op == Op.Text)
-                {
-                    texts.Add(instr.text);
-                }
-
-                if (instr.op == Op.Choices)
-                {
-                    instr.choices.ForEach(choice => texts.Add(choice.display));
-                }
-
-                foreach (string text in texts)
-                {
-                    foreach (Match match in InterpolationPattern.Matches(text))
-                    {
-                        if (!_variables.values.ContainsKey(match.Groups[1].Value.Trim()))
-                        {
-                            throw new StoryException($"line {instr.line}: only {{variable}} of a declared VAR is supported, not {match.Value}");
-                        }
-                    }
+                    throw Error(number, $"{match.Value} names no VAR");
                 }
             }
+
+            string rest = VariablePattern.Replace(text, string.Empty);
+            if (rest.Contains('{') || rest.Contains('}'))
+            {
+                throw Error(number, "only {name} of a VAR is supported in text");
+            }
         }
 
-        private static string Collapse(string text)
+        private StoryException Error(int number, string message)
         {
-            return Regex.Replace(text, @"\s+", " ").Trim();
-        }
-
-        private StoryException Error(string message)
-        {
-            return new StoryException($"line {_lineNumber}: {message}");
+            return new StoryException($"line {number} \"{_source[number - 1].Trim()}\": {message}");
         }
     }
 }
