@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
 using UnityEngine.UI;
 
 namespace Host
@@ -80,6 +82,17 @@ namespace Host
         {
             EngineHost.SetField(target, field, value);
             return target;
+        }
+
+        /// <summary>A director under parent playing, on demand, an empty timeline of that length (a cutscene or fade).</summary>
+        public static PlayableDirector Director(Transform parent, string name, double seconds)
+        {
+            PlayableDirector director = Go(name, parent).AddComponent<PlayableDirector>();
+            director.playOnAwake = false;
+            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            timeline.fixedDuration = seconds;
+            director.playableAsset = timeline;
+            return director;
         }
 
         /// <summary>The main camera: orthographic, straight down at lookAt from height, halfHeight world units above and below.</summary>

@@ -10,8 +10,6 @@ using SYVILIO.Meta;
 using SYVILIO.Shared;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.UI;
 
 namespace Host
@@ -99,9 +97,9 @@ namespace Host
                     ("combatEncounterModel", model), ("playerInputController", input), ("mapDataSource", map),
                     ("winScene", new SceneReference(EmptyScenePath)), ("story", Resources.Load<TextAsset>("Story")), ("winInkKnot", winKnot),
                     ("lossScene", new SceneReference($"Assets/Scenes/{MapSceneName}.unity")),
-                    ("introDirector", CombatDirector(combat.transform, "Intro", 1.0)),
-                    ("winOutroDirector", CombatDirector(combat.transform, "WinOutro", 1.5)),
-                    ("lossOutroDirector", CombatDirector(combat.transform, "LossOutro", 1.5)));
+                    ("introDirector", Build.Director(combat.transform, "Intro", 1.0)),
+                    ("winOutroDirector", Build.Director(combat.transform, "WinOutro", 1.5)),
+                    ("lossOutroDirector", Build.Director(combat.transform, "LossOutro", 1.5)));
 
                 Build.Add<TileHighlightView>(Build.Go("TileHighlights"), ("combatEncounterModel", model), ("tileHighlightPrefab", tileHighlightPrefab));
                 ActionMenu(model, input);
@@ -120,16 +118,6 @@ namespace Host
             {
                 unit.unitToLoad = Resources.Load<SerializedUnit>(kind == 'G' ? "Units/Guard" : "Units/Thug");
             }
-        }
-
-        static PlayableDirector CombatDirector(Transform parent, string name, double seconds)
-        {
-            PlayableDirector director = Build.Go(name, parent).AddComponent<PlayableDirector>();
-            director.playOnAwake = false;
-            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
-            timeline.fixedDuration = seconds;
-            director.playableAsset = timeline;
-            return director;
         }
 
         // The action menu: Move, Attack, the two job submenus, End turn, and the open submenu's ability buttons.

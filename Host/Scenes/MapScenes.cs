@@ -9,7 +9,6 @@ using SYVILIO.Shared;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.UI;
 
 namespace Host
@@ -31,10 +30,7 @@ namespace Host
                 Build.Go("CinematicManager").AddComponent<CinematicManager>();
                 Transform canvas = Build.Canvas("MapCanvas").transform;
                 GameObject map = Build.Ui("Map", canvas);
-                var timeline = ScriptableObject.CreateInstance<TimelineAsset>();
-                timeline.fixedDuration = 2.0;
-                PlayableDirector cinematic = Build.Add<PlayableDirector>(Build.Go("FirstVisitCinematic", map.transform),
-                    ("_playableAsset", timeline), ("_playOnAwake", false));
+                PlayableDirector cinematic = Build.Director(map.transform, "FirstVisitCinematic", 2.0);
 
                 var buttons = new List<MapButton>
                 {

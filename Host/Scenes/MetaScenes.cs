@@ -7,8 +7,6 @@ using SYVILIO.Meta;
 using SYVILIO.Shared;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.UI;
 
 namespace Host
@@ -88,8 +86,8 @@ namespace Host
                 Build.Set(story, "stageUi", stageUi);
                 Build.Set(backgroundManager, "storyUi", story);
                 Build.Set(backgroundManager, "backgrounds", list);
-                Build.Set(backgroundManager, "fadeOutDirector", FadeDirector(backgrounds.transform, "FadeOut"));
-                Build.Set(backgroundManager, "fadeInDirector", FadeDirector(backgrounds.transform, "FadeIn"));
+                Build.Set(backgroundManager, "fadeOutDirector", Build.Director(backgrounds.transform, "FadeOut", 0.5));
+                Build.Set(backgroundManager, "fadeInDirector", Build.Director(backgrounds.transform, "FadeIn", 0.5));
             });
 
             Build.Scene("Empty", () =>
@@ -109,17 +107,6 @@ namespace Host
             button.gameObject.AddComponent<CanvasGroup>();
             Build.InputField(button.transform, "Input");
             return button.gameObject.AddComponent<ChoiceUi>();
-        }
-
-        // A half-second background fade, played on demand.
-        static PlayableDirector FadeDirector(Transform parent, string name)
-        {
-            PlayableDirector director = Build.Go(name, parent).AddComponent<PlayableDirector>();
-            director.playOnAwake = false;
-            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
-            timeline.fixedDuration = 0.5;
-            director.playableAsset = timeline;
-            return director;
         }
     }
 }
