@@ -60,7 +60,8 @@ public class ChoiceUi : MonoBehaviour
         _inputField.text = string.Empty;
         _text.gameObject.SetActive(false);
         _inputField.gameObject.SetActive(true);
-        _button.enabled = true;
+        // The button serves plain choices only.
+        _button.enabled = false;
         _onInputConfirm = action;
         _choiceIndex = index;
         _variableName = variableName;

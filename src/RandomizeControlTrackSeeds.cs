@@ -12,9 +12,10 @@ public class RandomizeControlTrackSeeds : MonoBehaviour
 {
     /// <summary>
     /// Static, so every director draws from one shared sequence. NextUInt is called on the field
-    /// itself, which advances the struct's state in place.
+    /// itself, which advances the struct's state in place. Seeded from the clock; the seed must
+    /// not be zero, hence the low bit.
     /// </summary>
-    public static Unity.Mathematics.Random random;
+    public static Unity.Mathematics.Random random = new Unity.Mathematics.Random((uint)(System.Environment.TickCount | 1));
 
     public PlayableDirector playableDirector;
 

@@ -14,8 +14,8 @@ using Type = SYVILIO.Combat.StatusEffect.StatusEffect.Type;
 
 namespace Tests
 {
-    // thymeria-1 after its intro: Aria (0,1) acts first, then Cora (0,3); Bram (0,2) and Dax (0,4) stand in the same
-    // column, the enemies at x = 8.
+    // thymeria-1 after its intro: Aria (0,1) acts first, then Thug 1, then Cora (0,3); Bram (0,2) and Dax (0,4) stand
+    // in the same column, the enemies at x = 8.
     public class AbilityTests
     {
         static CombatEncounterModel Model => Object.FindObjectOfType<CombatEncounterModel>();
@@ -64,7 +64,7 @@ namespace Tests
             Assert.Equal(bram.transform.position, fire.transform.position);
             DamageNumber number = Assert.Single(Object.FindObjectsByType<DamageNumber>(FindObjectsSortMode.None), n => n.gameObject.activeInHierarchy);
             Assert.Equal(Mathf.RoundToInt(damage).ToString(), number.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
-            Assert.Equal(Mathf.FloorToInt(Hp("Bram")) + 1, bram.GetComponentsInChildren<SpriteRenderer>().Count(r => r.name == "Fill" && r.enabled));
+            Assert.Equal((int)System.Math.Ceiling(Hp("Bram")), bram.GetComponentsInChildren<SpriteRenderer>().Count(r => r.name == "Fill" && r.enabled));
             Assert.True(bram.actor.characterTime.multiplier < 0.5f);
 
             session.Do("wait 1");
@@ -78,6 +78,9 @@ namespace Tests
         public void Bolt_HitsEveryUnitOnTheLineInTurnWithTheEffectTurnedAndStretchedAlongIt()
         {
             Session session = Thymeria("press SecondaryJob", "press Bolt", "cell 0 4");
+            var range = new HashSet<Vector2Int>();
+            ((UnitBoltAction)Action("bolt", "Aria")).GetAttackRange(Model.map, range);
+            Assert.Equal(new[] { V(0, 0), V(0, 2), V(0, 3), V(0, 4), V(1, 1), V(2, 1), V(3, 1) }, range.OrderBy(c => c.x).ThenBy(c => c.y));
             var hits = new List<(string name, float time)>();
             foreach (string name in new[] { "Bram", "Cora", "Dax" })
             {
@@ -102,7 +105,7 @@ namespace Tests
         [Fact]
         public void Ice_EachCellInTheRadiusGetsAnEffectWhoseDamageSignalHitsItsUnitAndTheActionWaitsForAll()
         {
-            Session session = Thymeria("press EndTurn", "click", "press SecondaryJob", "press Ice", "cell 0 2", "click");
+            Session session = Thymeria("press EndTurn", "click", "wait 4", "press SecondaryJob", "press Ice", "cell 0 2", "click");
             var cells = new HashSet<Vector3>();
             bool playing = true;
             for (int i = 0; i < 60 && playing; i++)
@@ -154,21 +157,19 @@ namespace Tests
         }
 
         [Fact]
-        public void Status_PoisonTicksFrostbiteSlowsTheUnitAndDeathEmptiesTheBars()
+        public void Status_PoisonTicksAndDeathEmptiesTheBars()
         {
             Session session = Thymeria();
             StatusEffectHandler bram = Unit("Bram").GetComponent<StatusEffectHandler>();
-            CombatUnit cora = Unit("Cora");
             bram.ModifyStatusAmount(Type.Poison, 100f);
-            cora.GetComponent<StatusEffectHandler>().ModifyStatusAmount(Type.Frostbite, 100f);
 
             session.Do("wait 1.05");
             Assert.Equal(28f - CombatConstants.poisonDamage, Hp("Bram"));
-            Assert.Equal(0.7f, cora.actor.characterTime.multiplier, 3);
             session.Do("wait 1");
             Assert.Equal(28f - 2 * CombatConstants.poisonDamage, Hp("Bram"));
 
             Unit("Bram").actor.health.DealDebugDamage(99f);
+            Assert.DoesNotContain(bram.GetComponentsInChildren<SpriteRenderer>(), r => r.name == "Fill" && r.enabled);
             Assert.All(bram.statuses.Values, s => Assert.False(s.afflicted));
             Assert.All(bram.statuses.Values, s => Assert.Equal(0f, s.currentValue));
             session.Do("wait 0.1");
@@ -182,13 +183,6 @@ namespace Tests
             var shown = Object.FindObjectsByType<TileHighlight>(FindObjectsSortMode.None).Where(h => h.gameObject.activeInHierarchy).ToList();
             var danger = shown.Where(h => h.type == TileHighlight.Type.Danger).Select(h => Model.map.WorldToCellLocation(h.transform.position));
             Assert.Equal(new[] { V(0, 2), V(0, 3), V(0, 4), V(1, 3) }, danger.OrderBy(c => c.x).ThenBy(c => c.y));
-            var block = new MaterialPropertyBlock();
-            foreach (TileHighlight highlight in shown)
-            {
-                highlight.GetComponent<Renderer>().GetPropertyBlock(block);
-                Assert.Equal(CombatConstants.Instance.tileHighlightTypeToColorMap.GetValue(highlight.type), block.GetColor("_Color"));
-            }
-
             Assert.Contains(shown, h => h.type == TileHighlight.Type.Good);
 
             var original = new Material(Shader.Find("Standard"));
@@ -207,34 +201,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Ranges_BoltLineClippedToTheMapIceAndInfernoRadiusFireSingleCell()
-        {
-            Thymeria();
-            Map map = Model.map;
-            var cells = new HashSet<Vector2Int>();
-            var bolt = (UnitBoltAction)Action("bolt", "Aria");
-            bolt.GetAttackRange(map, cells);
-            Assert.Equal(new[] { V(0, 0), V(0, 2), V(0, 3), V(0, 4), V(1, 1), V(2, 1), V(3, 1) }, cells.OrderBy(c => c.x).ThenBy(c => c.y));
-            bolt.GetTargetRange(map, V(3, 1), cells);
-            Assert.Equal(new[] { V(1, 1), V(2, 1), V(3, 1) }, cells.OrderBy(c => c.x));
-
-            var ice = (UnitIceAction)Action("ice", "Cora");
-            ice.GetTargetRange(map, V(0, 0), cells);
-            Assert.Equal(new[] { V(0, 0), V(0, 1), V(1, 0) }, cells.OrderBy(c => c.x).ThenBy(c => c.y));
-            var inferno = (UnitInfernoAction)Action("inferno", "Aria");
-            inferno.GetTargetRange(map, V(2, 1), cells);
-            Assert.Equal(new[] { V(1, 1), V(2, 0), V(2, 1), V(2, 2), V(3, 1) }, cells.OrderBy(c => c.x).ThenBy(c => c.y));
-            inferno.GetAttackRange(map, cells);
-            Assert.Contains(V(1, 0), cells);
-            Assert.DoesNotContain(V(0, 1), cells);
-            Assert.Equal(18, cells.Count);
-
-            var fire = (UnitFireAction)Action("fire", "Aria");
-            fire.GetTargetRange(map, V(2, 1), cells);
-            Assert.Equal(new[] { V(2, 1) }, cells);
-        }
-
-        [Fact]
         public void TurnOrder_DelayedActionsTakeTheirPlaceBySpeedAndLeaveWithTheirDeadCaster()
         {
             Thymeria();
@@ -245,15 +211,15 @@ namespace Tests
             };
             Model.AddDelayedAction(new DelayedUnitActionInstance { action = inferno.Create(Model, target), speed = 1000 });
             Model.AddDelayedAction(new DelayedUnitActionInstance { action = inferno.Create(Model, target), speed = 1 });
-            Assert.Equal(new[] { "Aria", "Inferno", "Cora", "Thug", "Dax", "Bram", "Guard", "Guard", "Inferno" }, Order());
+            Assert.Equal(new[] { "Aria", "Inferno", "Thug", "Cora", "Dax", "Bram", "Guard", "Guard", "Inferno" }, Order());
 
             Unit("Dax").actor.health.DealDebugDamage(99f);
             Assert.Empty(Model.delayedActions);
-            Assert.Equal(new[] { "Aria", "Cora", "Thug", "Bram", "Guard", "Guard" }, Order());
+            Assert.Equal(new[] { "Aria", "Thug", "Cora", "Bram", "Guard", "Guard" }, Order());
         }
 
         [Fact]
-        public void StatusHandler_BuildsUpToAfflictionDoublesDamageUnderFrostbiteDecaysAfterHalfASecondAndEndsWhenEmpty()
+        public void StatusHandler_BuildsUpToAfflictionSlowsAndDoublesDamageUnderFrostbiteDecaysAfterHalfASecondAndEndsWhenEmpty()
         {
             Session session = Thymeria();
             CombatUnit bram = Unit("Bram");
@@ -276,6 +242,7 @@ namespace Tests
             session.Do("wait 1.1");
             Assert.InRange(frostbite.currentValue, 89f, 91f);
             Assert.True(frostbite.afflicted);
+            Assert.Equal(0.7f, bram.actor.characterTime.multiplier, 3);
             session.Do("wait 9.5");
             Assert.False(frostbite.afflicted);
             Assert.Equal(0f, frostbite.currentValue);

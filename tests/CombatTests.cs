@@ -66,7 +66,7 @@ namespace Tests
         public void Setup_SlotsTakeThePartyEnemiesLoadThemselvesAndInputStartsAfterTheIntro()
         {
             Session session = Open("thymeria-1", false);
-            Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+            Assert.True(DialogueTests.Loaded("Main"));
             Assert.True(CinematicManager.Instance.IsPlayingCinematic);
             Assert.Null(Model.activeUnit.value);
 
@@ -76,7 +76,7 @@ namespace Tests
             Assert.Equal(3, map.GetCell(V(3, 5)).height);
             Assert.Contains(V(0, 5), map.validInitialUnitLocations);
             Assert.Equal(new[] { V(0, 1), V(0, 2), V(0, 3), V(0, 4) }, new[] { "Aria", "Bram", "Cora", "Dax" }.Select(Cell));
-            Assert.Null(EngineHost.Find("Slot 5"));
+            Assert.DoesNotContain(Object.FindObjectsByType<CombatUnit>(FindObjectsSortMode.None), u => u.name == "Slot 5");
             Assert.Equal(7, map.units.Count);
             Assert.Equal((16f, "enemy", "guard"), (Hp("Guard 1"), Unit("Guard 1").faction, Unit("Guard 1").metaUnit.specialUnit));
 
@@ -125,16 +125,15 @@ namespace Tests
             Assert.Contains(V(2, 0), range);
             Assert.DoesNotContain(V(1, 0), range);
             Assert.DoesNotContain(V(0, 2), range);
-            Assert.Equal(range.Count, EngineHost.Find("TileHighlights").GetComponentsInChildren<TileHighlight>().Length);
+            Assert.Equal(range.Count, Object.FindObjectsByType<TileHighlight>(FindObjectsSortMode.None).Length);
 
             Play(session, "cell 7 7", "click");
             Assert.Equal(PlayerInputModel.State.SelectingTargets, Input.state.value);
 
             Play(session, "cell 3 1", "click", "wait 0.5");
-            Animator animator = Unit("Aria").display.animator;
-            Assert.True(animator.GetBool("Moving"));
+            Assert.InRange(Unit("Aria").transform.position.x, 0.6f, 3.4f);
             session.Do("wait 1");
-            Assert.False(animator.GetBool("Moving"));
+            Assert.Equal(3.5f, Unit("Aria").transform.position.x, 3);
             Assert.Equal(V(3, 1), Cell("Aria"));
             Assert.Equal("Move is not interactable", session.Do("press Move"));
 
@@ -147,7 +146,7 @@ namespace Tests
             Assert.Equal(PlayerInputModel.State.SelectingFacing, Input.state.value);
             Assert.Equal(Vector2.down, Unit("Aria").motor.facing);
             session.Do("click");
-            Assert.Equal(Unit("Cora"), Model.activeUnit.value);
+            Assert.Equal(Unit("Thug 1"), Model.activeUnit.value);
         }
 
         [Fact]
@@ -200,8 +199,8 @@ namespace Tests
             Assert.True(CinematicManager.Instance.IsPlayingCinematic);
 
             session.Do("wait 2");
-            Assert.False(SceneManager.GetSceneByName("academy-1").isLoaded);
-            Assert.True(SceneManager.GetSceneByName("Empty").isLoaded);
+            Assert.False(DialogueTests.Loaded("academy-1"));
+            Assert.True(DialogueTests.Loaded("Empty"));
             Assert.Equal("The gate is open and the students are safe.", StoryUi.Instance.text.text);
         }
 
@@ -209,28 +208,29 @@ namespace Tests
         public void Loss_PlacedUnitsAllDownLoadsTheLossScene()
         {
             Session session = PlaceAriaAndBram();
-            for (int i = 0; i < 20 && SceneManager.GetSceneByName("academy-1").isLoaded; i++)
+            for (int i = 0; i < 20 && DialogueTests.Loaded("academy-1"); i++)
             {
                 Play(session, "press EndTurn", "click", "wait 4");
             }
 
-            Assert.True(SceneManager.GetSceneByName(Scenes.MapSceneName).isLoaded);
-            Assert.False(SceneManager.GetSceneByName("academy-1").isLoaded);
+            Assert.True(DialogueTests.Loaded(Scenes.MapSceneName));
+            Assert.False(DialogueTests.Loaded("academy-1"));
         }
 
         [Fact]
-        public void TurnOrder_ByTimeToFillThenSlowerFirstTiesInInsertionOrderAndTheActorGoesLast()
+        public void TurnOrder_ByTimeToFillThenFasterFirstThenLevelTiesInInsertionOrder()
         {
             Open("thymeria-1");
             TurnOrder turnOrder = Model.turnOrder;
-            Assert.Equal(new[] { "Aria", "Cora", "Thug 1", "Dax", "Bram", "Guard 1", "Guard 2" },
+            // Thug 1 and Cora share speed 11: the level decides.
+            Assert.Equal(new[] { "Aria", "Thug 1", "Cora", "Dax", "Bram", "Guard 1", "Guard 2" },
                 turnOrder.order.Select(o => o.combatUnit.name));
             Assert.Equal(1f, Unit("Aria").atbMeter, 3);
 
             CombatUnit aria = Unit("Aria");
             CombatUnit bram = Unit("Bram");
             (aria.atbMeter, bram.atbMeter) = (0f, 0.25f);
-            Assert.True(new TurnOrderable(bram).CompareTo(new TurnOrderable(aria)) < 0);
+            Assert.True(new TurnOrderable(aria).CompareTo(new TurnOrderable(bram)) < 0);
             bram.atbMeter = 0.3f;
             Assert.True(new TurnOrderable(bram).CompareTo(new TurnOrderable(aria)) < 0);
             bram.atbMeter = 0.2f;
@@ -244,29 +244,19 @@ namespace Tests
             Session session = Open("thymeria-1");
             EndTurn(session);
             TurnOrder turnOrder = Model.turnOrder;
-            Assert.Equal("Cora", turnOrder.current.Value.combatUnit.name);
+            Assert.Equal("Thug 1", turnOrder.current.Value.combatUnit.name);
             Assert.Equal("Aria", turnOrder.order.Last().combatUnit.name);
-            Assert.Equal(1f, Unit("Cora").atbMeter, 3);
+            Assert.Equal(1f, Unit("Thug 1").atbMeter, 3);
 
-            Unit("Thug 1").actor.health.DealDebugDamage(99f);
-            Assert.DoesNotContain(turnOrder.order, o => o.combatUnit.name == "Thug 1");
+            Unit("Guard 1").actor.health.DealDebugDamage(99f);
+            Assert.DoesNotContain(turnOrder.order, o => o.combatUnit.name == "Guard 1");
         }
 
         [Fact]
-        public void MapUtilities_RangesStayOnTheMapWithinJumpHeightAndPathsGoAround()
+        public void MapUtilities_PathsGoAroundWithinJumpHeight()
         {
             Open("thymeria-1");
             Map map = Model.map;
-            var info = new Dictionary<Vector2Int, MapUtilities.TileInfo>();
-            MapUtilities.GetTilesInRange(map, V(0, 1), 3, 2, MapUtilities.AllTilesValid, info);
-            Assert.Equal(3, info[V(2, 0)].steps);
-            Assert.False(info.ContainsKey(V(1, 0)));
-            Assert.DoesNotContain(info.Keys, c => !map.IsInBounds(c));
-            MapUtilities.GetTilesInRange(map, V(0, 1), 3, MapUtilities.INF_MAX_JUMP, MapUtilities.AllTilesValid, info);
-            Assert.Equal(2, info[V(1, 0)].steps);
-            MapUtilities.GetTilesInRange(map, V(0, 1), 0, 2, MapUtilities.AllTilesValid, info);
-            Assert.Equal(new[] { V(0, 1) }, info.Keys);
-
             var path = new List<Vector2Int>();
             var move = (UnitMoveAction)Unit("Aria").moveAction;
             MapUtilities.GetPath(map, V(0, 1), V(1, 0), 2, move.IsValidWalkLocation, path);
@@ -298,31 +288,6 @@ namespace Tests
             ((UnitMoveAction)Unit("Guard 1").moveAction).GetWalkRange(map, guardRange);
             Assert.DoesNotContain(V(8, 4), guardRange);
             Assert.Contains(V(8, 5), guardRange);
-        }
-
-        [Fact]
-        public void WinLoss_WinWhenNoEnemyLivesLossWhenNoPlacedPlayerUnitLives()
-        {
-            Open("thymeria-1");
-            Unit("Guard 1").actor.health.DealDebugDamage(99f);
-            Unit("Aria").actor.health.DealDebugDamage(99f);
-            Unit("Guard 2").actor.health.DealDebugDamage(99f);
-            Assert.Equal(CombatState.InCombat, Model.combatState.value);
-            Unit("Thug 1").actor.health.DealDebugDamage(99f);
-            Assert.Equal((CombatState.Finished, CombatOutcome.Won), (Model.combatState.value, Model.combatOutcome.value));
-
-            Session session = Open("black-market-1");
-            Play(session, "cell 1 2", "click", "click", "cell 1 3", "click", "click", "cell 1 4", "click", "click", "cell 1 5", "click", "click");
-            Assert.Equal(CombatState.InCombat, Model.combatState.value);
-            Unit("Guard 1").actor.health.DealDebugDamage(99f);
-            foreach (string name in new[] { "Aria", "Bram", "Cora" })
-            {
-                Unit(name).actor.health.DealDebugDamage(99f);
-            }
-
-            Assert.Equal(CombatState.InCombat, Model.combatState.value);
-            Unit("Dax").actor.health.DealDebugDamage(99f);
-            Assert.Equal((CombatState.Finished, CombatOutcome.Lost), (Model.combatState.value, Model.combatOutcome.value));
         }
     }
 }

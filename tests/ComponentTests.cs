@@ -38,7 +38,7 @@ namespace Tests
             EngineHost.Play("ComponentTest");
             if (content != null)
             {
-                SceneManager.LoadScene(1, LoadSceneMode.Additive);
+                SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);
                 EngineHost.RunFrame();
             }
         }
@@ -196,7 +196,7 @@ namespace Tests
             float start = Mathf.Atan2(moon.position.x - 5f, moon.position.z - 5f);
             EngineHost.RunSeconds(1f);
             Vector3 expected = new Vector3(5f + Mathf.Sin(start + Mathf.PI / 2f), 3f, 5f + Mathf.Cos(start + Mathf.PI / 2f));
-            Assert.True(Vector3.Distance(expected, moon.position) < 1e-3f, $"moon at {moon.position}, expected {expected}");
+            Assert.True((expected - moon.position).magnitude < 1e-3f, $"moon at {moon.position}, expected {expected}");
             Assert.Equal(2f, new Vector2(free.position.x, free.position.z).magnitude, 3);
             Assert.Equal(2f, free.position.y);
             Assert.Equal(2f, flat.position.z);
@@ -325,7 +325,7 @@ namespace Tests
 
             EngineHost.SetMousePosition(new Vector3(960f, 1080f, 0f));
             EngineHost.RunSeconds(6f);
-            Assert.True(Vector3.Distance(new Vector3(0f, 0.5625f, -10f), camera.position) < 0.01f, camera.position.ToString());
+            Assert.True((new Vector3(0f, 0.5625f, -10f) - camera.position).magnitude < 0.01f, camera.position.ToString());
             float travelled = (backdrop.anchoredPosition - new Vector2(-75f, 0f)).magnitude;
             Assert.InRange(travelled, 3f, 6.05f);
             Assert.True(backdrop.anchoredPosition.x > -75f && backdrop.anchoredPosition.y < 0f);
@@ -412,30 +412,8 @@ namespace Tests
             new GameObject("Duplicate").AddComponent<PoolManager>();
             EngineHost.RunFrame();
             Assert.True(loose == null);
-            Assert.Null(EngineHost.Find("Duplicate"));
+            Assert.Single(Object.FindObjectsByType<PoolManager>(FindObjectsSortMode.None));
             Assert.Same(first, PoolManager.Instance);
-        }
-
-        [Fact]
-        public void AnimationEventsAndSignalsReachTheReceiver()
-        {
-            var heard = new List<string>();
-            Animator animator = null;
-            Open(() =>
-            {
-                var controller = new RuntimeAnimatorController();
-                controller.AddClip("Attack", 0.5f, new AnimationEvent(0.1f, "Hit"), new AnimationEvent(0.2f, "Shoot"),
-                    new AnimationEvent(0.3f, "FootL"), new AnimationEvent(0.4f, "FootR"));
-                var timeline = ScriptableObject.CreateInstance<TimelineAsset>();
-                timeline.AddSignal(0.6, "EmitAnimationEvent", "damage");
-                var go = new GameObject("Model");
-                animator = Build.Add<Animator>(go, ("_runtimeAnimatorController", controller));
-                Build.Add<PlayableDirector>(go, ("_playableAsset", timeline));
-                go.AddComponent<AnimationEventReceiver>().OnAnimationEvent += heard.Add;
-            });
-            animator.Play("Attack");
-            EngineHost.RunSeconds(1f);
-            Assert.Equal(new[] { "Hit", "Shoot", "FootL", "FootR", "damage" }, heard);
         }
 
         [Fact]

@@ -44,10 +44,7 @@ namespace Tests
             Assert.Empty(DialogueStage.Instance.actorsOnStage);
             Assert.Equal(1, completed);
 
-            // The skipped lines' tags still go out: a win passage's scene tag reaches the map.
-            StoryUi.Instance.SetPathString("Thymeria_1_Win");
-            session.Do("wait 0.1");
-            session.Do("type skip");
+            // The opening's choices are passed with their first option, so its scene tag reaches the map.
             session.Do("wait 1");
             Assert.Equal("TownMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
@@ -57,9 +54,9 @@ namespace Tests
         }
 
         [Fact]
-        public void WinKillsEveryNonPlayerUnitAndTheCombatIsWon()
+        public void WinKillsEveryNonPlayerUnitAndTheCombatIsWonEvenDuringPlacement()
         {
-            Session session = OpenConsole("thymeria-1");
+            Session session = OpenConsole("academy-1");
             session.Do("type win");
             Assert.EndsWith("> win\nKilled all non-player enemies\n", Output);
             var combat = UnityEngine.Object.FindObjectOfType<SYVILIO.Combat.CombatEncounterModel>();

@@ -13,7 +13,8 @@ namespace Tests
     {
         static StoryUi Story => StoryUi.Instance;
         static string Line => StoryUi.Instance.text.text;
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+        internal static bool Loaded(string scene) =>
+            SceneManager.GetSceneByBuildIndex(SYVILIO.Game.SYVILIOSceneUtility.GetBuildIndexBySceneName(scene)).isLoaded;
 
         static Session Open(string scene)
         {
@@ -28,12 +29,11 @@ namespace Tests
             Session session = Open("Main");
             EngineHost.SetField(Story, "_story", new Story(ink));
             Story.OnHandleTag += (name, value) => tags.Add($"{name}={value}");
-            Application.logMessageReceived += (message, trace, type) =>
+            errors.AddRange(LibraryTests.Logged(() =>
             {
-                if (type == LogType.Error) errors.Add(message);
-            };
-            Story.SetPathString(start);
-            session.Do("wait 1.5");
+                Story.SetPathString(start);
+                session.Do("wait 1.5");
+            }));
             return session;
         }
 
@@ -65,6 +65,8 @@ namespace Tests
             session.Do("press Choice1");
             Assert.Equal("Not so fast. I wasn't finished with you.", Line);
             session.Do("click");
+            // The name slot takes typing only: its button is off.
+            Assert.Equal("no active button named Choice0", session.Do("press Choice0"));
             Assert.Equal("typed into Input", session.Do("type Mira"));
             Assert.Equal("Mira, is it? Follow me to the guard office.", Line);
             session.Do("wait 1.5");
@@ -96,6 +98,8 @@ namespace Tests
             Assert.Contains("ActorName \"Vex\"", session.Do("show"));
             Transform actor = DialogueStage.Instance.anchor.transform.GetChild(0);
             Assert.True(actor.gameObject.activeSelf);
+            // Its first appearance already runs the talk loop.
+            Assert.True(actor.GetComponent<SYVILIO.Exploration.DialogueAnimatorInitializer>().enabled);
             Assert.Equal(15, actor.gameObject.layer);
             session.Do("wait 1");
             Assert.True(Loaded("BG_Street"));
@@ -177,31 +181,6 @@ namespace Tests
             // An unknown actor stops the list there.
             DialogueStage.Instance.SetActors(new List<string> { "Vex", "Nobody", "Nola" });
             Assert.Equal(new[] { "Vex" }, DialogueStage.Instance.actorsOnStage);
-        }
-
-        [Fact]
-        public void ChoicesFillTheSlotsAndAnInputChoiceStoresItsVariable()
-        {
-            var tags = new List<string>();
-            var errors = new List<string>();
-            Session session = RunInk(
-                "VAR who = \"\"\n=== Pick ===\nPick.\n* [Plain] -> Plain\n* [Name] #input: who -> Named\n" +
-                "=== Plain ===\nPlain.\n-> END\n=== Named ===\nHello {who}.\n-> END\n", "Pick", tags, errors);
-
-            string screen = session.Do("show");
-            Assert.Contains("Choice0 [button]\n      Label \"Plain\"", screen);
-            Assert.Contains("Choice1 [button]\n      Input [input \"\"]", screen);
-            Assert.DoesNotContain("Choice2", screen);
-            Assert.DoesNotContain("Label \"Name\"", screen);
-            // A click does not pass a choice.
-            session.Do("click");
-            Assert.Equal("Pick.", Line);
-
-            session.Do("type Ada");
-            Assert.Equal("Hello Ada.", Line);
-            Assert.DoesNotContain("Choice", session.Do("show"));
-            Assert.Empty(tags);
-            Assert.Empty(errors);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Sirenix.OdinInspector;
@@ -13,22 +14,22 @@ namespace Tests
 {
     public class LibraryTests
     {
-        /// <summary>Runs action and returns the warnings and errors it logged.</summary>
+        /// <summary>Runs action and returns the warnings and errors it logged (Debug writes them to stderr).</summary>
         internal static List<string> Logged(Action action)
         {
-            var logs = new List<string>();
-            Application.LogCallback handler = (text, stack, type) => logs.AddRange(type == LogType.Log ? new string[0] : new[] { text });
-            Application.logMessageReceived += handler;
+            TextWriter error = Console.Error;
+            var logs = new StringWriter();
+            Console.SetError(logs);
             try
             {
                 action();
             }
             finally
             {
-                Application.logMessageReceived -= handler;
+                Console.SetError(error);
             }
 
-            return logs;
+            return logs.ToString().Split('\n').Where(l => l.StartsWith("Warning: ") || l.StartsWith("Error: ")).ToList();
         }
 
         [Fact]
@@ -292,7 +293,7 @@ namespace Tests
         public void DatabaseDropdownsListNoneThenEveryEntryInOrder()
         {
             SYVILIODatabase db = SYVILIODatabase.Instance;
-            static IEnumerable<string> Items(StaticValueDropdownAttribute a) => a.GetItems().Select(i => $"{i.GetText()}={i.GetValue()}");
+            static IEnumerable<string> Items(StaticValueDropdownAttribute a) => a.GetItems().Select(i => $"{((ValueDropdownItem)i).Text}={i.GetValue()}");
             Ability special = db.abilities[1];
             special.isSpecial = true;
             try

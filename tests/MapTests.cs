@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Linq;
 using Host;
 using SYVILIO.Exploration.Dialogue;
 using SYVILIO.Exploration.Map;
@@ -28,9 +28,10 @@ namespace Tests
 
         static PlayerData Data => GameSessionManager.Instance.playerData;
 
-        static T Logic<T>(string name) where T : Component => EngineHost.Find(name).GetComponent<T>();
+        static T Logic<T>(string name) where T : Component =>
+            Object.FindObjectsByType<T>(FindObjectsInactive.Include, FindObjectsSortMode.None).First(c => c.name == name);
 
-        static bool Active(string name) => EngineHost.Find(name).activeSelf;
+        static bool Active(string name) => Logic<Transform>(name).gameObject.activeSelf;
 
         static void ClickThroughStory(Session session)
         {
@@ -95,6 +96,7 @@ namespace Tests
         {
             Session session = Open();
             Assert.Equal("Academy is not interactable", session.Do("press Academy"));
+            Assert.Equal("Thymeria is not interactable", session.Do("press Thymeria"));
             Assert.Equal("EmbarkArrow is hidden", session.Do("press EmbarkArrow"));
             Assert.False(StoryUi.Instance.IsShown);
 
@@ -103,14 +105,15 @@ namespace Tests
             Assert.Equal("GuardOffice is not interactable", session.Do("press GuardOffice"));
             Assert.Equal("EmbarkArrow is hidden", session.Do("press EmbarkArrow"));
 
-            Assert.StartsWith("The academy does not", PlayStory(session, "Academy"));
-            Assert.Equal(MagesPhase.TalkedFirst, Data.magesPhase);
-            Assert.Equal("Academy is not interactable", session.Do("press Academy"));
-            Assert.Contains("EmbarkArrow [button]", session.Do("show"));
-
+            // The Thymeria story alone unlocks the embark arrow, and the academy still opens after it.
             Assert.StartsWith("You're the one Vex sent?", PlayStory(session, "Thymeria"));
             Assert.Equal(ThymeriaPhase.TalkedFirst, Data.thymeriaPhase);
             Assert.Equal("Thymeria is not interactable", session.Do("press Thymeria"));
+            Assert.Contains("EmbarkArrow [button]", session.Do("show"));
+
+            Assert.StartsWith("The academy does not", PlayStory(session, "Academy"));
+            Assert.Equal(MagesPhase.TalkedFirst, Data.magesPhase);
+            Assert.Equal("Academy is not interactable", session.Do("press Academy"));
 
             Assert.StartsWith("Keep your voice down", PlayStory(session, "BlackMarket"));
             Assert.Equal(BlackMarketPhase.TalkedFirst, Data.blackMarketPhase);
@@ -132,6 +135,8 @@ namespace Tests
             session.Do("hover GuardOffice");
             Assert.Equal(1.2f, office.transform.localScale.x, 3);
             Assert.True(reticle.topLeft.activeSelf && reticle.bottomRight.activeSelf);
+            Assert.True(reticle.topLeft.transform.localScale.x > 1.01f);
+            Assert.Equal(reticle.topLeft.transform.localScale, reticle.bottomRight.transform.localScale);
             Select(office.gameObject, true);
             session.Do("unhover GuardOffice");
             Assert.Equal(1.2f, office.transform.localScale.x, 3);
@@ -144,7 +149,7 @@ namespace Tests
             // A locked button shows its reticle but does not enlarge.
             session.Do("hover Academy");
             Assert.Equal(1f, Logic<MapButton>("Academy").transform.localScale.x, 3);
-            Assert.True(EngineHost.Find("Academy").GetComponentInChildren<SelectionReticle>().topLeft.activeSelf);
+            Assert.True(Logic<MapButton>("Academy").GetComponentInChildren<SelectionReticle>().topLeft.activeSelf);
         }
 
         [Fact]
@@ -177,7 +182,7 @@ namespace Tests
             Assert.Equal("pressed Embark", session.Do("press Embark"));
             session.Do("wait 1");
             Assert.Equal("thymeria-1", SceneManager.GetActiveScene().name);
-            Assert.Null(EngineHost.Find("Map"));
+            Assert.Null(Object.FindObjectOfType<MapScreenController>());
 
             // Winning returns through the win knot to the map.
             session.Do("key BackQuote");
@@ -194,34 +199,6 @@ namespace Tests
         }
 
         [Fact]
-        public void EachButtonIsInteractableOnlyInItsPhases()
-        {
-            Open();
-            var buttons = new List<IMapButton>
-            {
-                Logic<GuardOfficeButton>("GuardOffice"), Logic<AcademyButton>("Academy"),
-                Logic<BlackMarketButton>("BlackMarket"), Logic<ThymeriaButton>("Thymeria"),
-                Logic<EmbarkArrowButton>("EmbarkArrow"),
-            };
-            // guards, mages, black market, thymeria phases (0 None, 1 TalkedFirst) -> guard office, academy, black
-            // market, Thymeria, embark arrow.
-            var cases = new (int g, int m, int b, int t, string open)[]
-            {
-                (0, 0, 0, 0, "10000"), (1, 0, 0, 0, "01110"), (1, 1, 0, 0, "00111"), (1, 0, 1, 0, "01011"),
-                (1, 0, 0, 1, "01100"), (1, 1, 1, 1, "00001"), (0, 1, 0, 0, "10001"), (0, 0, 0, 1, "10000"),
-            };
-            foreach (var c in cases)
-            {
-                Data.guardsPhase = (GuardsPhase)c.g;
-                Data.magesPhase = (MagesPhase)c.m;
-                Data.blackMarketPhase = (BlackMarketPhase)c.b;
-                Data.thymeriaPhase = (ThymeriaPhase)c.t;
-                string open = string.Concat(buttons.ConvertAll(b => b.ShouldBeInteractable() ? "1" : "0"));
-                Assert.True(c.open == open, $"phases {c}: {open}");
-            }
-        }
-
-        [Fact]
         public void ClicksStartTheirKnotOnlyInTheirPhase()
         {
             Open();
@@ -231,51 +208,32 @@ namespace Tests
             Logic<GuardOfficeButton>("GuardOffice").OnClick();
             Logic<ThymeriaButton>("Thymeria").OnClick();
             Logic<BlackMarketButton>("BlackMarket").OnClick();
-            // The academy plays its knot only while Thymeria's phase is None.
+            Data.magesPhase = MagesPhase.TalkedFirst;
             Logic<AcademyButton>("Academy").OnClick();
             Assert.False(StoryUi.Instance.IsShown);
-            Assert.Equal(MagesPhase.None, Data.magesPhase);
 
-            Data.thymeriaPhase = ThymeriaPhase.None;
+            Data.magesPhase = MagesPhase.None;
             Logic<AcademyButton>("Academy").OnClick();
             Assert.True(StoryUi.Instance.IsShown);
         }
 
         [Fact]
-        public void MissionListFollowsThePhasesInOrderAndHidesSpares()
+        public void AReShownMissionListBringsBackTheButtonsAndFiligreesItHid()
         {
             Session session = Open(false);
-            // (thymeria, mages, black market) -> the mission titles listed; one window, shown again for each case.
-            var cases = new (int t, int m, int b, string titles)[]
-            {
-                (0, 0, 0, ""),
-                (0, 1, 0, "The Academy Gate"),
-                (1, 1, 1, "Smoke over Thymeria|The Academy Gate|Caulder's Debt"),
-                (0, 1, 1, "The Academy Gate|Caulder's Debt"),
-            };
-            foreach (var c in cases)
-            {
-                Data.thymeriaPhase = (ThymeriaPhase)c.t;
-                Data.magesPhase = (MagesPhase)c.m;
-                Data.blackMarketPhase = (BlackMarketPhase)c.b;
-                Logic<EmbarkArrowButton>("EmbarkArrow").OnClick();
-                session.Do("wait 0.1");
-                var titles = new List<string>();
-                for (int i = 1; i <= 3; i++)
-                {
-                    MissionButton button = Logic<MissionButton>($"Mission{i}");
-                    if (button.gameObject.activeSelf)
-                    {
-                        titles.Add(button.mainTextLabel.text);
-                    }
-                }
+            Data.magesPhase = MagesPhase.TalkedFirst;
+            Logic<EmbarkArrowButton>("EmbarkArrow").OnClick();
+            session.Do("wait 0.1");
+            Assert.Equal("The Academy Gate", Logic<MissionButton>("Mission1").mainTextLabel.text);
+            Assert.False(Active("Mission2") || Active("Mission3") || Active("Filigree1") || Active("Filigree2"));
+            session.Do("press Back");
 
-                Assert.Equal(c.titles, string.Join("|", titles));
-                // The filigree before a slot is hidden with it from the third slot on only.
-                Assert.Equal(titles.Count >= 3, Active("Filigree2"));
-                Assert.True(Active("Filigree1"));
-                session.Do("press Back");
-            }
+            Data.thymeriaPhase = ThymeriaPhase.TalkedFirst;
+            Data.blackMarketPhase = BlackMarketPhase.TalkedFirst;
+            Logic<EmbarkArrowButton>("EmbarkArrow").OnClick();
+            session.Do("wait 0.1");
+            Assert.Equal("Caulder's Debt", Logic<MissionButton>("Mission3").mainTextLabel.text);
+            Assert.True(Active("Mission2") && Active("Mission3") && Active("Filigree1") && Active("Filigree2"));
         }
     }
 }

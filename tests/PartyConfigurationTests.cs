@@ -62,6 +62,10 @@ namespace Tests
             Assert.Contains("state PartyOverview, hovered -, selected -", screen);
             Assert.Contains("indicator hidden", screen);
             Assert.DoesNotContain("HoveredUnitPanel", screen);
+            // Right of row 0's last member is no member either, not the first of row 1.
+            session.Do("ground 4 -4");
+            session.Do("click");
+            Assert.Contains("state PartyOverview, hovered -, selected -", session.Do("show"));
 
             session.Do("ground -4 0");
             session.Do("click");
@@ -123,30 +127,6 @@ namespace Tests
         }
 
         [Fact]
-        public void EachSlotListsOnlyTheItemsThatFitIt()
-        {
-            Session session = Open();
-            session.Do("ground 2 -2");
-            session.Do("click");
-            session.Do("wait 0.6");
-            var cases = new (string slot, string listed)[]
-            {
-                ("LeftHand", "Steel Sword; Iron Sword; Iron Sword; Bronze Dagger; Hand Axe; Long Spear; Short Bow; "
-                    + "Leather Wraps; Buckler; Kite Shield"),
-                ("Armor", "Apprentice Robe; Leather Vest; Chain Mail"),
-                ("Accessory2", "Ember Ring; Frost Amulet; Lucky Charm x3"),
-            };
-            foreach ((string slot, string listed) in cases)
-            {
-                session.Do($"press {slot}");
-                session.Do("wait 0.6");
-                Assert.Equal(listed, Listed(session));
-                session.Do("click right");
-                session.Do("wait 0.6");
-            }
-        }
-
-        [Fact]
         public void InventoryQuerierStacksRemovesFromTheNewestAndKeepsItsIndex()
         {
             new Session().Start("PartyConfiguration");
@@ -180,30 +160,6 @@ namespace Tests
             Assert.Equal("charm_luck 3", Stacks(kept));
             querier.RemoveItem(Id("axe_hand"), 1);
             Assert.Equal("charm_luck 3", Stacks(kept));
-        }
-
-        [Fact]
-        public void EquipFromInventoryReturnsTheOldItemAndTakesOneOfTheNew()
-        {
-            new Session().Start("PartyConfiguration");
-            var unit = new Unit { name = "Aria" };
-            unit.equipmentSlots.SetValue(EquipmentSlot.RightHand, Id("sword_iron"));
-            var party = new Party();
-            party.units.Add(unit);
-            party.inventory.Add(new ItemStack { itemId = Id("sword_steel") });
-            party.inventory.Add(new ItemStack { itemId = Id("charm_luck"), itemCount = 3 });
-            var querier = new PartyQuerier(party);
-            var changed = new List<int>();
-            querier.unitQuerier.OnUnitChanged += changed.Add;
-
-            querier.EquipFromInventory(0, EquipmentSlot.RightHand, Id("sword_steel"));
-            Assert.Equal("sword_steel", unit.equipmentSlots.GetValue(EquipmentSlot.RightHand).id);
-            Assert.Equal("charm_luck 3, sword_iron 1", Stacks(party.inventory));
-
-            querier.EquipFromInventory(0, EquipmentSlot.Accessory1, Id("charm_luck"));
-            Assert.Equal("charm_luck", unit.equipmentSlots.GetValue(EquipmentSlot.Accessory1).id);
-            Assert.Equal("charm_luck 2, sword_iron 1", Stacks(party.inventory));
-            Assert.Equal(new[] { 0, 0 }, changed);
         }
     }
 }

@@ -2,6 +2,7 @@
 // select and confirm windows.
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using SYVILIO.Exploration.Map;
 using SYVILIO.Meta;
@@ -68,7 +69,9 @@ namespace Host
                 sb.AppendLine(string.Format(CultureInfo.InvariantCulture,
                     "{0}: {1}, underlay {2}, alpha {3:0.##}, scale {4:0.##}, reticle {5}", button.name,
                     group.interactable ? "open" : "locked", underlay, group.alpha, button.transform.localScale.x,
-                    reticle.topLeft.activeSelf ? "shown" : "hidden"));
+                    reticle.topLeft.activeSelf ? "shown, corner scales " + string.Join(" ", new[] { reticle.topLeft,
+                        reticle.topRight, reticle.bottomLeft, reticle.bottomRight }.Select(c =>
+                        c.transform.localScale.x.ToString("0.##", CultureInfo.InvariantCulture))) : "hidden"));
             }
 
             return sb.ToString();

@@ -78,10 +78,23 @@ namespace SYVILIO.Combat
             turnOrder = new TurnOrder(this);
         }
 
+        /// <summary>
+        /// Subscribes to every unit's death before combat starts, so any delayed actions a dead
+        /// unit owns are dropped. Win/loss conditions are initialized only after the map exists,
+        /// because they may query it.
+        /// </summary>
         public void InitializeMap(Transform mapOrigin, IMapDataSource mapDataSource, List<CombatUnit> units)
         {
             map = new Map(mapOrigin, mapDataSource, units);
+            foreach (Map.UnitData unitData in map.units)
+            {
+                unitData.unit.actor.health.OnDeath += OnUnitDied;
+            }
             combatState.value = CombatState.NotInCombat;
+            foreach (WinLossConditionContainer winLossConditionContainer in winLossConditions)
+            {
+                winLossConditionContainer.condition.Initialize(this);
+            }
         }
 
         /// <summary>
@@ -145,14 +158,16 @@ namespace SYVILIO.Combat
 
         /// <summary>
         /// The state must be InCombat before the turn order is built and the first turn starts.
-        /// Deaths are subscribed to and the win/loss conditions initialized only here, once
-        /// placement is over, so placed units count too; a dead unit's delayed actions are dropped.
+        /// Deaths are subscribed to and the win/loss conditions initialized again here, once
+        /// placement is over, so placed units count too; the units of InitializeMap are
+        /// unsubscribed first, so none is subscribed twice.
         /// </summary>
         public void BeginCombat()
         {
             combatState.value = CombatState.InCombat;
             foreach (Map.UnitData unitData in map.units)
             {
+                unitData.unit.actor.health.OnDeath -= OnUnitDied;
                 unitData.unit.actor.health.OnDeath += OnUnitDied;
             }
             foreach (WinLossConditionContainer winLossConditionContainer in winLossConditions)

@@ -9,7 +9,9 @@ namespace SYVILIO.Combat {
         private CombatEncounterModel model;
         public void Initialize(CombatEncounterModel model) {
             this.model = model;
+            // Runs again once placement is over; unsubscribing first keeps each unit subscribed once.
             foreach (var unitData in model.map.units) {
+                unitData.unit.actor.health.OnDeath -= OnUnitDied;
                 unitData.unit.actor.health.OnDeath += OnUnitDied;
             }
         }

@@ -28,10 +28,10 @@ namespace SYVILIO.Exploration
             this.Autofill(ref animator, true, AutofillMode.LookOnlyInSelf);
         }
 
-        void Start()
+        void Awake()
         {
             // With waiting on, the component stays disabled until Initialize is called from
-            // outside.
+            // outside; on Awake, so an Initialize right after activation is not undone.
             if (this.waitForInitialization)
             {
                 this.enabled = false;

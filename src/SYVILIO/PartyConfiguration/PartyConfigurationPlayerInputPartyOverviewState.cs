@@ -48,9 +48,12 @@ namespace SYVILIO.PartyConfiguration
 
             int partyMemberIndex = row * grid.unitsPerRow + col;
 
-            // Out of range clears the hover and returns, so a click there selects nothing.
+            // Out of range clears the hover and returns, so a click there selects nothing. The
+            // column is checked too, or ground right of a row's end would hover the next row.
             if (
-                partyMemberIndex < 0
+                col < 0
+                || col >= grid.unitsPerRow
+                || partyMemberIndex < 0
                 || partyMemberIndex >= viewModel.unitQuerier.unitCount
             )
             {

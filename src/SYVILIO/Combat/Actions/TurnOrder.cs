@@ -376,11 +376,12 @@ namespace SYVILIO.Combat.Actions
                 }
             }
 
-            // This compares the stat objects by reference, not their values, before comparing the
-            // upgraded values; a lower speed sorts first here.
-            if (thisCombatUnit.stats.speed != otherCombatUnit.stats.speed)
+            // The faster unit sorts first; equal speeds go on to the level.
+            float thisSpeed = thisCombatUnit.stats.speed.GetValue(thisCombatUnit.actor.upgradeHub);
+            float otherSpeed = otherCombatUnit.stats.speed.GetValue(otherCombatUnit.actor.upgradeHub);
+            if (thisSpeed != otherSpeed)
             {
-                return thisCombatUnit.stats.speed.GetValue(thisCombatUnit.actor.upgradeHub).CompareTo(otherCombatUnit.stats.speed.GetValue(otherCombatUnit.actor.upgradeHub));
+                return otherSpeed.CompareTo(thisSpeed);
             }
 
             if (thisCombatUnit.stats.level != otherCombatUnit.stats.level)

@@ -71,9 +71,8 @@ namespace SYVILIO.Combat.UI {
 
         private void OnHealthChanged(Health health, Health.Change change) {
             for (int i = 0; i < cells.Count; i++) {
-                // Cell i is filled when current health is at least i, so cell 0 stays filled at
-                // zero health.
-                cells[i].SetFilled(health.currentHealth >= i);
+                // Cell i is filled when current health is above i, so zero health fills none.
+                cells[i].SetFilled(health.currentHealth > i);
             }
         }
     }

@@ -78,14 +78,20 @@ namespace SYVILIO.Exploration.Dialogue
         }
 
         /// <summary>
-        /// Ends the shown story as if it had run out: the lines up to the next choice or the end are
-        /// passed unshown, but their tags still go out, so a scene tag on the way still switches.
+        /// Ends the shown story as if it had run out: the lines up to the end are passed unshown,
+        /// each choice with its first option (an input left empty), but their tags still go out, so
+        /// a scene tag on the way still switches.
         /// </summary>
         public void DebugSkip()
         {
             if (!IsShown) return;
-            while (_story.canContinue)
+            while (_story.canContinue || _story.currentChoices.Count > 0)
             {
+                if (!_story.canContinue)
+                {
+                    _story.ChooseChoiceIndex(0);
+                    continue;
+                }
                 _story.Continue();
                 foreach (string tag in _story.currentTags)
                 {

@@ -19,9 +19,8 @@ namespace SYVILIO.Exploration.Map
 
         public void OnClick()
         {
-            // Starts the mages story only while thymeriaPhase is None.
-            if (GameSessionManager.Instance.playerData.thymeriaPhase 
-                == ThymeriaPhase.None)
+            if (GameSessionManager.Instance.playerData.magesPhase 
+                == MagesPhase.None)
             {
                 StoryUi.Instance.OnStoryComplete += this.OnStoryComplete;
                 StoryUi.Instance.SetPathString("Mages_1_1");

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace SYVILIO.Exploration.Map
 {
     /// <summary>
-    /// Opens mission selection once either the black market or the mages line has reached its first
-    /// talk.
+    /// Opens mission selection once the black market, the mages or the Thymeria line has reached its
+    /// first talk.
     /// </summary>
     public class EmbarkArrowButton : MonoBehaviour, IMapButton
     {
@@ -18,7 +18,7 @@ namespace SYVILIO.Exploration.Map
             PlayerData playerState = GameSessionManager.Instance.playerData;
             return playerState.blackMarketPhase == BlackMarketPhase.TalkedFirst
                 || playerState.magesPhase == MagesPhase.TalkedFirst
-                || playerState.blackMarketPhase == BlackMarketPhase.TalkedFirst;
+                || playerState.thymeriaPhase == ThymeriaPhase.TalkedFirst;
         }
 
         public void OnClick()

@@ -90,10 +90,9 @@ namespace SYVILIO.Exploration.Map
                     if (i >= missions.Count)
                     {
                         missionButtons[i].gameObject.SetActive(false);
-                        // The filigree before an unused slot is hidden only from the third slot
-                        // on. For example, one mission with three buttons hides buttons 1 and 2
-                        // but only filigrees[1].
-                        if (i > 1)
+                        // The filigree before an unused slot is hidden with it. For example, one
+                        // mission with three buttons hides buttons 1 and 2 and filigrees 0 and 1.
+                        if (i > 0)
                         {
                             filigrees[i-1].SetActive(false);
                         }
@@ -104,7 +103,7 @@ namespace SYVILIO.Exploration.Map
                 var m = missions[i];
                 // A button hidden as spare by an earlier Show is shown again once its mission unlocks.
                 missionButtons[i].gameObject.SetActive(true);
-                if (i > 1) filigrees[i-1].SetActive(true);
+                if (i > 0) filigrees[i-1].SetActive(true);
 
                 missionButtons[i].mainTextLabel.text = LocalizationManager.GetTermTranslation(m.mainText);
                 missionButtons[i].subTextLabel.text  = LocalizationManager.GetTermTranslation(m.subText);

@@ -36,9 +36,11 @@ namespace SYVILIO.Exploration.Map
             bottomLeft.SetActive(true);
             bottomRight.SetActive(true);
 
-            // Only the top-left corner is reset to 1.2 before scaling in; the other corners scale
-            // from whatever size they already have.
+            // Every corner is reset to 1.2 before scaling in.
             topLeft.transform.localScale = 1.2f * Vector3.one;
+            topRight.transform.localScale = 1.2f * Vector3.one;
+            bottomLeft.transform.localScale = 1.2f * Vector3.one;
+            bottomRight.transform.localScale = 1.2f * Vector3.one;
             _canvasGroup.alpha = 0f;
 
             // Killing the running sequence stops a half-finished deselect from later hiding the
@@ -63,6 +65,9 @@ namespace SYVILIO.Exploration.Map
         public void OnDeselected()
         {
             topLeft.transform.localScale = 1f * Vector3.one;
+            topRight.transform.localScale = 1f * Vector3.one;
+            bottomLeft.transform.localScale = 1f * Vector3.one;
+            bottomRight.transform.localScale = 1f * Vector3.one;
             _canvasGroup.alpha = 1f;
 
             // Kill first so a running select cannot overwrite these tweens; a killed sequence does
