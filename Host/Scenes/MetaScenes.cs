@@ -80,6 +80,7 @@ namespace Host
                     ("actorNameText", actorName),
                     ("storyUi", story),
                     ("image", stageGo.AddComponent<RawImage>()));
+                Build.Set(story, "story", Resources.Load<TextAsset>("Story"));
                 Build.Set(story, "panel", panel);
                 Build.Set(story, "text", line);
                 Build.Set(story, "choices", choices);

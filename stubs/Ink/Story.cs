@@ -52,7 +52,7 @@ namespace Ink.Runtime
     //   === knot ===
     //   # tag                      applies to the next text line
     //   Text, {name} of a VAR, trailing #tags
-    //   * [Choice] #tags -> knot   * once-only, + sticky; a knot's choices come last
+    //   * [Choice] #tags -> knot   once-only; a knot's choices come last
     //   -> knot  or  -> END        last in its knot
     // Anything else throws a StoryException naming the line.
     public class Story
@@ -69,7 +69,6 @@ namespace Ink.Runtime
             public string text;
             public List<string> tags;
             public string target;
-            public bool sticky;
             public int number;
         }
 
@@ -147,11 +146,7 @@ namespace Ink.Runtime
             }
 
             ChoiceDef choice = _offered[choiceIdx];
-            if (!choice.sticky)
-            {
-                _chosen.Add(choice);
-            }
-
+            _chosen.Add(choice);
             Enter(choice.target);
             Settle();
         }
@@ -197,7 +192,7 @@ namespace Ink.Runtime
 
             foreach (ChoiceDef choice in _knot.choices)
             {
-                if (choice.sticky || !_chosen.Contains(choice))
+                if (!_chosen.Contains(choice))
                 {
                     _currentChoices.Add(new Choice { text = Interpolate(choice.text), index = _offered.Count, tags = new List<string>(choice.tags) });
                     _offered.Add(choice);
@@ -244,7 +239,7 @@ namespace Ink.Runtime
                     continue;
                 }
 
-                bool isText = !line.StartsWith("==") && !line.StartsWith("VAR ") && !line.StartsWith("->") && line[0] != '*' && line[0] != '+';
+                bool isText = !line.StartsWith("==") && !line.StartsWith("VAR ") && !line.StartsWith("->") && line[0] != '*';
                 if (tags.Count > 0 && !isText)
                 {
                     throw Error(tagNumber, "a tag line must be followed by a line of text");
@@ -269,7 +264,7 @@ namespace Ink.Runtime
                 {
                     throw Error(number, "nothing may follow the divert that ends a knot");
                 }
-                else if (line[0] == '*' || line[0] == '+')
+                else if (line[0] == '*')
                 {
                     knot.choices.Add(ParseChoice(line, number));
                 }
@@ -282,7 +277,7 @@ namespace Ink.Runtime
                     knot.divert = Target(line.Substring(2), number);
                     knot.divertNumber = number;
                 }
-                else if (line[0] == '~' || line[0] == '-' || line[0] == '=' || line.StartsWith("//") || line.StartsWith("/*") || line.StartsWith("CONST ") || line.Contains("->"))
+                else if (line[0] == '~' || line[0] == '+' || line[0] == '-' || line[0] == '=' || line.StartsWith("//") || line.StartsWith("/*") || line.StartsWith("CONST ") || line.Contains("->"))
                 {
                     throw Error(number, "not in the ink subset this stand-in reads");
                 }
@@ -309,7 +304,7 @@ namespace Ink.Runtime
             return root;
         }
 
-        // `* [text] #tags -> knot`, with `+` for a sticky choice.
+        // `* [text] #tags -> knot`.
         private ChoiceDef ParseChoice(string line, int number)
         {
             int open = line.IndexOf('[');
@@ -331,7 +326,6 @@ namespace Ink.Runtime
                 text = line.Substring(open + 1, close - open - 1).Trim(),
                 tags = Tags(between.Split('#')),
                 target = Target(line.Substring(arrow + 2), number),
-                sticky = line[0] == '+',
                 number = number,
             };
         }

@@ -83,7 +83,7 @@ namespace RPGCharacterAnims.Extensions
 
     public static class WeaponExtensions
     {
-        /// <summary>Unarmed, two-handed and rifle map one to one; Relax to RELAX; one-handed to ARMED.</summary>
+        /// <summary>Unarmed and two-handed map one to one; Relax to RELAX; one-handed to ARMED.</summary>
         public static AnimatorWeapon ToAnimatorWeapon(this Weapon weapon)
         {
             if (weapon == Weapon.Relax)
@@ -91,7 +91,7 @@ namespace RPGCharacterAnims.Extensions
                 return AnimatorWeapon.RELAX;
             }
 
-            if (weapon == Weapon.Unarmed || weapon == Weapon.Rifle || (weapon >= Weapon.TwoHandSword && weapon <= Weapon.TwoHandStaff))
+            if (weapon == Weapon.Unarmed || (weapon >= Weapon.TwoHandSword && weapon <= Weapon.TwoHandStaff))
             {
                 return (AnimatorWeapon)(int)weapon;
             }

@@ -49,26 +49,21 @@ namespace RPGCharacterAnims.Lookups
         RIFLE = 18,
     }
 
-    /// <summary>Value of the LeftWeapon/RightWeapon parameters; two-handed weapons are 1..6.</summary>
+    /// <summary>
+    /// Value of the LeftWeapon/RightWeapon parameters; two-handed weapons are 1..6. Only the
+    /// members the game names are declared.
+    /// </summary>
     public enum Weapon
     {
         Relax = -1,
         Unarmed = 0,
         TwoHandSword = 1,
         TwoHandSpear = 2,
-        TwoHandAxe = 3,
         TwoHandBow = 4,
-        TwoHandCrossbow = 5,
         TwoHandStaff = 6,
-        Shield = 7,
-        LeftSword = 8,
         RightSword = 9,
-        LeftMace = 10,
         RightMace = 11,
-        LeftDagger = 12,
         RightDagger = 13,
-        Rifle = 18,
-        RightSpear = 19,
     }
 
     /// <summary>Value of the Side parameter; Unchanged leaves it as it is.</summary>
@@ -81,8 +76,9 @@ namespace RPGCharacterAnims.Lookups
         Dual = 3,
     }
 
-    // The enums below are Action values; only the members the game names (and a few for the
-    // serialized emote/talk fields) are declared.
+    // The enums below are Action values; only the members the game names (and TalkType.Stop, the
+    // default of the serialized talk field) are declared. The game names no emote: EmoteType is
+    // only the type of a serialized field.
     public enum AttackCastType
     {
         Cast1 = 1,
@@ -95,10 +91,6 @@ namespace RPGCharacterAnims.Lookups
 
     public enum EmoteType
     {
-        Sit = 1,
-        Bow = 2,
-        Yes = 3,
-        No = 4,
     }
 
     public enum HitType
@@ -147,11 +139,6 @@ namespace RPGCharacterAnims.Lookups
             if (weapon >= Weapon.TwoHandSword && weapon <= Weapon.TwoHandStaff)
             {
                 return 6;
-            }
-
-            if (weapon == Weapon.Rifle)
-            {
-                return 1;
             }
 
             // Unarmed or one-handed: three attacks for each hand, one pair for both.

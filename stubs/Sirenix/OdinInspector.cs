@@ -3,8 +3,6 @@ namespace Sirenix.OdinInspector
 {
     public interface IValueDropdownItem
     {
-        string GetText();
-
         object GetValue();
     }
 
@@ -17,11 +15,6 @@ namespace Sirenix.OdinInspector
         {
             Text = text;
             Value = value;
-        }
-
-        public string GetText()
-        {
-            return Text;
         }
 
         public object GetValue()

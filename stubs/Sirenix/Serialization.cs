@@ -1,4 +1,4 @@
-// Stand-in for Sirenix.Serialization DataFormat and SerializationUtility (Odin Serializer): a value to bytes and back, written from the game's callers.
+// Stand-in for Sirenix.Serialization DataFormat and SerializationUtility (Odin Serializer): a value to bytes and back, for the shapes PlayerData holds, written from the game's callers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,25 +16,21 @@ namespace Sirenix.Serialization
     /// <summary>
     /// Binary round trip by reflection over the serialized fields (public non-readonly fields
     /// without [NonSerialized], and any [SerializeField]/[SerializeReference] field, base classes
-    /// included): primitives, strings, enums, structs, nullable values, classes, arrays, lists and
-    /// dictionaries. A shared or cyclic reference stays shared in the copy; an object of a subclass
-    /// keeps its class. Delegates and engine objects (UnityEngine.Object) are written as null, as
-    /// bytes cannot hold them.
+    /// included), for the shapes PlayerData holds: primitives, strings, enums, structs, classes and
+    /// lists. A class is written as its declared type and in full wherever it is met, so a shared
+    /// reference comes back as separate copies. Delegates and engine objects (UnityEngine.Object)
+    /// are written as null, as bytes cannot hold them.
     /// </summary>
     public static class SerializationUtility
     {
         private static readonly Dictionary<Type, FieldInfo[]> FieldCache = new Dictionary<Type, FieldInfo[]>();
-
-        private const byte NullTag = 0;
-        private const byte ObjectTag = 1;
-        private const byte ReferenceTag = 2;
 
         public static byte[] SerializeValue<T>(T value, DataFormat format)
         {
             using MemoryStream stream = new MemoryStream();
             using (BinaryWriter writer = new BinaryWriter(stream))
             {
-                Write(writer, value, typeof(T), new Dictionary<object, int>(ReferenceEqualityComparer.Instance));
+                Write(writer, value, typeof(T));
             }
 
             return stream.ToArray();
@@ -43,59 +39,25 @@ namespace Sirenix.Serialization
         public static T DeserializeValue<T>(byte[] bytes, DataFormat format)
         {
             using BinaryReader reader = new BinaryReader(new MemoryStream(bytes));
-            return (T)Read(reader, typeof(T), new List<object>());
+            return (T)Read(reader, typeof(T));
         }
 
-        private static void Write(BinaryWriter writer, object value, Type declared, Dictionary<object, int> references)
+        private static void Write(BinaryWriter writer, object value, Type declared)
         {
-            Type nullableOf = Nullable.GetUnderlyingType(declared);
-            if (nullableOf != null)
+            if (!declared.IsValueType)
             {
-                writer.Write(value != null);
-                if (value != null)
+                bool present = value != null && !(value is Delegate) && !(value is UnityEngine.Object);
+                writer.Write(present);
+                if (!present)
                 {
-                    WriteBody(writer, value, nullableOf, references);
+                    return;
                 }
-
-                return;
             }
 
-            if (declared.IsValueType)
-            {
-                WriteBody(writer, value, declared, references);
-                return;
-            }
-
-            if (value == null || value is Delegate || value is UnityEngine.Object)
-            {
-                writer.Write(NullTag);
-                return;
-            }
-
-            if (references.TryGetValue(value, out int id))
-            {
-                writer.Write(ReferenceTag);
-                writer.Write(id);
-                return;
-            }
-
-            Type actual = value.GetType();
-            writer.Write(ObjectTag);
-            writer.Write(actual != declared);
-            if (actual != declared)
-            {
-                writer.Write(actual.AssemblyQualifiedName);
-            }
-
-            if (!actual.IsValueType && actual != typeof(string))
-            {
-                references.Add(value, references.Count);
-            }
-
-            WriteBody(writer, value, actual, references);
+            WriteBody(writer, value, declared);
         }
 
-        private static void WriteBody(BinaryWriter writer, object value, Type type, Dictionary<object, int> references)
+        private static void WriteBody(BinaryWriter writer, object value, Type type)
         {
             if (type.IsEnum)
             {
@@ -109,78 +71,35 @@ namespace Sirenix.Serialization
             {
                 writer.Write((string)value);
             }
-            else if (type.IsArray)
-            {
-                Array array = (Array)value;
-                writer.Write(array.Length);
-                foreach (object element in array)
-                {
-                    Write(writer, element, type.GetElementType(), references);
-                }
-            }
             else if (value is IList list && type.GetInterface("IList`1") != null)
             {
                 Type elementType = type.GetInterface("IList`1").GetGenericArguments()[0];
                 writer.Write(list.Count);
                 foreach (object element in list)
                 {
-                    Write(writer, element, elementType, references);
-                }
-            }
-            else if (value is IDictionary dictionary && type.GetInterface("IDictionary`2") != null)
-            {
-                Type[] arguments = type.GetInterface("IDictionary`2").GetGenericArguments();
-                writer.Write(dictionary.Count);
-                foreach (DictionaryEntry entry in dictionary)
-                {
-                    Write(writer, entry.Key, arguments[0], references);
-                    Write(writer, entry.Value, arguments[1], references);
+                    Write(writer, element, elementType);
                 }
             }
             else
             {
                 foreach (FieldInfo field in SerializedFields(type))
                 {
-                    Write(writer, field.GetValue(value), field.FieldType, references);
+                    Write(writer, field.GetValue(value), field.FieldType);
                 }
             }
         }
 
-        private static object Read(BinaryReader reader, Type declared, List<object> references)
+        private static object Read(BinaryReader reader, Type declared)
         {
-            Type nullableOf = Nullable.GetUnderlyingType(declared);
-            if (nullableOf != null)
-            {
-                return reader.ReadBoolean() ? ReadBody(reader, nullableOf, references) : null;
-            }
-
-            if (declared.IsValueType)
-            {
-                return ReadBody(reader, declared, references);
-            }
-
-            byte tag = reader.ReadByte();
-            if (tag == NullTag)
+            if (!declared.IsValueType && !reader.ReadBoolean())
             {
                 return null;
             }
 
-            if (tag == ReferenceTag)
-            {
-                return references[reader.ReadInt32()];
-            }
-
-            Type actual = declared;
-            if (reader.ReadBoolean())
-            {
-                string typeName = reader.ReadString();
-                actual = Type.GetType(typeName) ?? throw new InvalidDataException($"SerializationUtility: type {typeName} not found");
-            }
-
-            return ReadBody(reader, actual, references);
+            return ReadBody(reader, declared);
         }
 
-        private static object ReadBody(BinaryReader reader, Type type, List<object> references)
+        private static object ReadBody(BinaryReader reader, Type type)
         {
             if (type.IsEnum)
             {
@@ -197,42 +116,14 @@ namespace Sirenix.Serialization
                 return reader.ReadString();
             }
 
-            if (type.IsArray)
-            {
-                int length = reader.ReadInt32();
-                Array array = Array.CreateInstance(type.GetElementType(), length);
-                references.Add(array);
-                for (int i = 0; i < length; i++)
-                {
-                    array.SetValue(Read(reader, type.GetElementType(), references), i);
-                }
-
-                return array;
-            }
-
             object instance = Create(type);
-            if (!type.IsValueType)
-            {
-                references.Add(instance);
-            }
-
             if (instance is IList list && type.GetInterface("IList`1") != null)
             {
                 Type elementType = type.GetInterface("IList`1").GetGenericArguments()[0];
                 int count = reader.ReadInt32();
                 for (int i = 0; i < count; i++)
                 {
-                    list.Add(Read(reader, elementType, references));
-                }
-            }
-            else if (instance is IDictionary dictionary && type.GetInterface("IDictionary`2") != null)
-            {
-                Type[] arguments = type.GetInterface("IDictionary`2").GetGenericArguments();
-                int count = reader.ReadInt32();
-                for (int i = 0; i < count; i++)
-                {
-                    object key = Read(reader, arguments[0], references);
-                    dictionary[key] = Read(reader, arguments[1], references);
+                    list.Add(Read(reader, elementType));
                 }
             }
             else
@@ -240,7 +131,7 @@ namespace Sirenix.Serialization
                 // On a boxed struct SetValue writes into the box that is returned.
                 foreach (FieldInfo field in SerializedFields(type))
                 {
-                    field.SetValue(instance, Read(reader, field.FieldType, references));
+                    field.SetValue(instance, Read(reader, field.FieldType));
                 }
             }
 

@@ -143,18 +143,6 @@ namespace UnityEngine
             _bools[StringToHash(name)] = value;
         }
 
-        /// <summary>A trigger reads true while it is set and not yet consumed.</summary>
-        public bool GetBool(string name)
-        {
-            int id = StringToHash(name);
-            if (_triggers.Contains(id))
-            {
-                return true;
-            }
-
-            return _bools.TryGetValue(id, out bool value) && value;
-        }
-
         public void SetFloat(string name, float value)
         {
             _floats[StringToHash(name)] = value;

@@ -12,16 +12,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        /// <summary>Raised for every Debug.Log* message.</summary>
-        public static event LogCallback logMessageReceived;
-
         public static bool isPlaying => true;
 
         public static void Quit() => EngineHost.QuitRequested = true;
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type) =>
-            logMessageReceived?.Invoke(condition, stackTrace, type);
     }
 }

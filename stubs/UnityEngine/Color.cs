@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Color and Color32 (Unity engine): colour value types, written from the game's callers.
+// Stand-in for UnityEngine.Color (Unity engine): the colour value type, written from the game's callers.
 using System;
 using System.Globalization;
 
@@ -35,16 +35,5 @@ namespace UnityEngine
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-    }
-
-    [Serializable]
-    public struct Color32
-    {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
-
-        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
     }
 }

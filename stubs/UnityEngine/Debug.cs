@@ -13,12 +13,7 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
         public static void LogException(Exception exception) => LogException(exception, null);
 
-        public static void LogException(Exception exception, Object context)
-        {
-            string text = exception.GetType().Name + ": " + exception.Message;
-            Console.Error.WriteLine("Exception: " + exception);
-            Application.RaiseLog(text, exception.StackTrace ?? string.Empty, LogType.Exception);
-        }
+        public static void LogException(Exception exception, Object context) => Console.Error.WriteLine("Exception: " + exception);
 
         private static void Write(LogType type, object message, Object context)
         {
@@ -35,7 +30,6 @@ namespace UnityEngine
                     Console.Error.WriteLine("Error: " + text);
                     break;
             }
-            Application.RaiseLog(text, string.Empty, type);
         }
     }
 }

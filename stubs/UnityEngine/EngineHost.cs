@@ -259,9 +259,6 @@ namespace UnityEngine
             return roots;
         }
 
-        /// <summary>First object with that name in the loaded scenes (inactive too), else null.</summary>
-        public static GameObject Find(string name) => AllSceneObjects().FirstOrDefault(go => go.name == name);
-
         public static void SetMousePosition(Vector3 screen) => Input.mousePosition = screen;
         public static void ClickMouse(int button) => Input.QueueClick(button);
         public static void PressKey(KeyCode key) => Input.QueueKey(key);

@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.Collider, BoxCollider and Rigidbody2D (Unity engine): stored settings, no physics simulation.
+// Stand-in for UnityEngine.Collider, BoxCollider and Rigidbody2D (Unity engine): the trigger flag and the 2D rotation, no physics simulation.
 namespace UnityEngine
 {
     public class Collider : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private bool m_IsTrigger;
 
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
@@ -11,8 +10,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        [SerializeField] private Vector3 m_Center;
-        [SerializeField] private Vector3 m_Size = Vector3.one;
     }
 
     /// <summary>Its rotation (degrees about z) is the transform's.</summary>

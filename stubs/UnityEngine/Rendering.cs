@@ -61,7 +61,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => _properties[name] = value;
         public void SetColor(string name, Color value) => _properties[name] = value;
-        public Color GetColor(string name) => _properties.TryGetValue(name, out object v) && v is Color c ? c : default;
     }
 
     public class Texture : Object

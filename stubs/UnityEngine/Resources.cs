@@ -263,22 +263,6 @@ namespace UnityEngine
                 }
                 return list;
             }
-            if (json.ValueKind == JsonValueKind.Array && type.IsValueType)
-            {
-                // [x, y, z] for a vector-like struct: serialized fields in order.
-                object boxed = existing ?? Activator.CreateInstance(type);
-                FieldInfo[] fields = SerializedFields.Of(type);
-                int i = 0;
-                foreach (JsonElement e in json.EnumerateArray())
-                {
-                    if (i < fields.Length)
-                    {
-                        fields[i].SetValue(boxed, ReadValue(e, fields[i].FieldType, null, file));
-                    }
-                    i++;
-                }
-                return boxed;
-            }
             if (json.ValueKind == JsonValueKind.Object)
             {
                 Type actual = ResolveType(json, type);

@@ -27,11 +27,7 @@ namespace SYVILIO.Combat
         public struct Change
         {
             public Actor owner;
-            public GameObject source;
-            public DamageType type;
             public float amount;
-            public float oldHealth;
-            public float newHealth;
             public bool killingBlow;
         }
 
@@ -58,7 +54,7 @@ namespace SYVILIO.Combat
             OnMaxHealthChanged?.Invoke(this, oldMaxHealth, max);
 
             float newHealth = refill ? max : Mathf.Min(_currentHealth, max);
-            SetHealth(newHealth, newHealth - _currentHealth, GetComponent<Actor>(), gameObject, DamageType.None);
+            SetHealth(newHealth, newHealth - _currentHealth, GetComponent<Actor>());
         }
 
         /// <summary>
@@ -77,12 +73,12 @@ namespace SYVILIO.Combat
             {
                 amount *= CombatConstants.frostbiteDamageMultiplier;
             }
-            SetHealth(Mathf.Max(_currentHealth - amount, 0), amount, owner, source, type);
+            SetHealth(Mathf.Max(_currentHealth - amount, 0), amount, owner);
         }
 
         public void AddHealth(float amount, Actor owner, GameObject source, DamageType type)
         {
-            SetHealth(Mathf.Min(_currentHealth + amount, _maxHealth), amount, owner, source, type);
+            SetHealth(Mathf.Min(_currentHealth + amount, _maxHealth), amount, owner);
         }
 
         /// <summary>
@@ -94,17 +90,13 @@ namespace SYVILIO.Combat
             DealDamage(amount, owner != null ? owner : GetComponent<Actor>(), gameObject, DamageType.None);
         }
 
-        private void SetHealth(float newHealth, float amount, Actor owner, GameObject source, DamageType type)
+        private void SetHealth(float newHealth, float amount, Actor owner)
         {
             bool wasDead = isDead;
             Change change = new Change
             {
                 owner = owner,
-                source = source,
-                type = type,
                 amount = amount,
-                oldHealth = _currentHealth,
-                newHealth = newHealth,
                 killingBlow = !wasDead && newHealth <= 0
             };
             _currentHealth = newHealth;

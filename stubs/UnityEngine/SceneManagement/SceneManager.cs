@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
@@ -82,9 +81,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData _dontDestroyOnLoad;
         private static readonly List<PendingOp> _pending = new List<PendingOp>();
 
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-
         public static int sceneCountInBuildSettings => EngineHost._buildScenes.Count;
 
         public static Scene GetActiveScene() => _active == null ? default : new Scene(_active.handle);
@@ -106,12 +102,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
             SceneData s = _loaded.Find(d => d.buildIndex == buildIndex && buildIndex >= 0);
-            return s == null ? default : new Scene(s.handle);
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            SceneData s = _loaded.Find(d => d.name == name || d.path == name);
             return s == null ? default : new Scene(s.handle);
         }
 
@@ -139,9 +129,6 @@ namespace UnityEngine.SceneManagement
             go._scene = data;
             data.roots.Add(go);
         }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
-            LoadSceneAsync(sceneBuildIndex, mode);
 
         /// <summary>Loads at the end of the frame it was asked in (or once allowSceneActivation turns true).</summary>
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
@@ -237,14 +224,6 @@ namespace UnityEngine.SceneManagement
             {
                 Time.MarkLevelLoad();
             }
-            try
-            {
-                sceneLoaded?.Invoke(new Scene(data.handle), mode);
-            }
-            catch (Exception ex)
-            {
-                Debug.LogException(ex);
-            }
             return data;
         }
 
@@ -259,14 +238,6 @@ namespace UnityEngine.SceneManagement
             if (_active == data)
             {
                 SetActive(_loaded.Count > 0 ? _loaded[0] : null);
-            }
-            try
-            {
-                sceneUnloaded?.Invoke(new Scene(data.handle));
-            }
-            catch (Exception ex)
-            {
-                Debug.LogException(ex);
             }
         }
 

@@ -18,9 +18,9 @@ namespace SYVILIO.Exploration.Dialogue
         public static StoryUi Instance { get; private set; }
 
         /// <summary>
-        /// Resources path of the ink source, e.g. "Story" for Resources/Story.ink.
+        /// The ink source.
         /// </summary>
-        public string storyPath = "Story";
+        public TextAsset story;
         /// <summary>
         /// Shown while a story runs; holds the line text and the choices.
         /// </summary>
@@ -43,7 +43,7 @@ namespace SYVILIO.Exploration.Dialogue
         void Awake()
         {
             Instance = this;
-            _story = new Story(Resources.Load<TextAsset>(storyPath).text);
+            _story = new Story(story.text);
             panel.SetActive(false);
             HideChoices();
         }
