@@ -86,11 +86,22 @@ namespace SYVILIO.Combat
         public void InitializeMap(Transform mapOrigin, IMapDataSource mapDataSource, List<CombatUnit> units)
         {
             map = new Map(mapOrigin, mapDataSource, units);
+            combatState.value = CombatState.NotInCombat;
+            SubscribeToUnits();
+        }
+
+        /// <summary>
+        /// Subscribes to the deaths of the units on the map and initializes the win/loss
+        /// conditions. Runs again once placement is over, so placed units count too; a unit
+        /// already subscribed is unsubscribed first, so none is subscribed twice.
+        /// </summary>
+        private void SubscribeToUnits()
+        {
             foreach (Map.UnitData unitData in map.units)
             {
+                unitData.unit.actor.health.OnDeath -= OnUnitDied;
                 unitData.unit.actor.health.OnDeath += OnUnitDied;
             }
-            combatState.value = CombatState.NotInCombat;
             foreach (WinLossConditionContainer winLossConditionContainer in winLossConditions)
             {
                 winLossConditionContainer.condition.Initialize(this);
@@ -158,22 +169,12 @@ namespace SYVILIO.Combat
 
         /// <summary>
         /// The state must be InCombat before the turn order is built and the first turn starts.
-        /// Deaths are subscribed to and the win/loss conditions initialized again here, once
-        /// placement is over, so placed units count too; the units of InitializeMap are
-        /// unsubscribed first, so none is subscribed twice.
+        /// Subscribes again, once placement is over, so placed units count too.
         /// </summary>
         public void BeginCombat()
         {
             combatState.value = CombatState.InCombat;
-            foreach (Map.UnitData unitData in map.units)
-            {
-                unitData.unit.actor.health.OnDeath -= OnUnitDied;
-                unitData.unit.actor.health.OnDeath += OnUnitDied;
-            }
-            foreach (WinLossConditionContainer winLossConditionContainer in winLossConditions)
-            {
-                winLossConditionContainer.condition.Initialize(this);
-            }
+            SubscribeToUnits();
             turnOrder.Initialize();
             turnOrder.AdvanceTurn(false); //Don't end the turn of whoever was last in the queue
             StartCurrentTurn();
