@@ -66,7 +66,7 @@ public class ObjectShake : MonoBehaviour
             else
                 objectToShake.localPosition = originalLocalPosition + Vector3.right*positionOffset.x + Vector3.up*positionOffset.y;
 
-            objectToShake.localRotation = originalLocalRotation * Quaternion.AngleAxis(rotationOffset, objectToShake.forward);
+            objectToShake.localRotation = originalLocalRotation * Quaternion.AngleAxis(rotationOffset, Vector3.forward);
 
             // Each frame offsets from the rest pose rather than adding up. decay is per second: 1
             // empties full trauma in one second.

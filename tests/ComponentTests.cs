@@ -108,7 +108,10 @@ namespace Tests
             ObjectShake shake = null, uiShake = null;
             Open(() =>
             {
+                var tilted = new GameObject("Tilted").transform;
+                tilted.rotation = Quaternion.Euler(0f, 90f, 0f);
                 body = new GameObject("Body").transform;
+                body.SetParent(tilted, false);
                 body.localPosition = new Vector3(1f, 2f, 3f);
                 shake = Build.Add<ObjectShake>(new GameObject("Shaker"), ("objectToShake", body));
                 panel = (RectTransform)Build.Ui("Panel").transform;
@@ -125,6 +128,7 @@ namespace Tests
                 Vector3 offset = body.localPosition - new Vector3(1f, 2f, 3f);
                 Assert.InRange(Mathf.Abs(offset.x), 0f, 1f - i * Frame);
                 Assert.Equal(0f, offset.z);
+                Assert.True((body.localRotation * Vector3.forward - Vector3.forward).magnitude < 1e-4f);
                 moved = i > 30 ? Mathf.Max(moved, offset.magnitude) : 0f;
             }
             Assert.True(moved > 0.001f);
