@@ -160,6 +160,10 @@ namespace Tests
             Assert.Equal("charm_luck 3", Stacks(kept));
             querier.RemoveItem(Id("axe_hand"), 1);
             Assert.Equal("charm_luck 3", Stacks(kept));
+            // Asking for more than is held empties the item and stops; a removed item counts as missing.
+            querier.RemoveItem(Id("charm_luck"), 5);
+            Assert.Empty(kept);
+            Assert.Single(LibraryTests.Logged(() => querier.RemoveItem(Id("sword_iron"), 1)));
         }
     }
 }

@@ -128,18 +128,18 @@ namespace SYVILIO.Meta {
 
         /// <summary>
         /// Takes from the newest stack first and removes stacks that reach zero. Asking for more
-        /// than is held runs past the last stack once the id's list is empty.
+        /// than is held stops once the id's list is empty.
         /// </summary>
         public void RemoveItem(ItemId itemId, int amountToRemove) {
             logger.LogVerbose($"Remove {amountToRemove} of {itemId}");
             List<int> stacksForItem;
-            if (!itemIdToStacks.TryGetValue(itemId, out stacksForItem)) {
+            if (!itemIdToStacks.TryGetValue(itemId, out stacksForItem) || stacksForItem.Count == 0) {
                 Debug.LogError($"Tried to remove items of type {itemId} but there are no such items in the inventory");
                 return;
             }
             // Caps the loop at 1000 passes as a guard against a stuck loop.
             int depth = 0;
-            while (amountToRemove > 0) {
+            while (amountToRemove > 0 && stacksForItem.Count > 0) {
                 int stackIdx = stacksForItem[stacksForItem.Count - 1];
                 ItemStack stack = inventory[stackIdx];
                 int stackAmountToRemove = Mathf.Min(stack.itemCount, amountToRemove);
