@@ -177,7 +177,7 @@ namespace Tests
         [Fact]
         public void RotateAroundOrbitsOnItsHeightAndKeepZHoldsDepth()
         {
-            Transform moon = null, free = null, flat = null;
+            Transform planet = null, moon = null, free = null, flat = null;
             static Transform Orbiter(Vector3 at, Transform target = null)
             {
                 var go = new GameObject("Orbiter");
@@ -189,7 +189,7 @@ namespace Tests
             }
             Open(() =>
             {
-                var planet = new GameObject("Planet").transform;
+                planet = new GameObject("Planet").transform;
                 planet.position = new Vector3(5f, 0f, 5f);
                 moon = Orbiter(new Vector3(5f, 3f, 6f), planet);
                 free = Orbiter(new Vector3(0f, 2f, 2f));
@@ -205,6 +205,12 @@ namespace Tests
             Assert.Equal(2f, free.position.y);
             Assert.Equal(2f, flat.position.z);
             Assert.True(flat.position.x > 1.9f);
+
+            // A destroyed target leaves the origin as the centre.
+            float radius = new Vector2(moon.position.x, moon.position.z).magnitude;
+            Object.DestroyImmediate(planet.gameObject);
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(radius, new Vector2(moon.position.x, moon.position.z).magnitude, 3);
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace Talrovik
         {
             // Spins around the world origin when no target is set; the height is kept and left out
             // of the radius, so the orbit stays on the XZ plane.
-            Vector3 center = target?.position ?? Vector3.zero;
+            Vector3 center = target != null ? target.position : Vector3.zero;
             Vector3 pos = transform.position - center;
             pos.y = 0f;
 
