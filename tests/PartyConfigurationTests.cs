@@ -106,6 +106,8 @@ namespace Tests
             session.Do("ground -2 2");
             session.Do("click");
             session.Do("wait 0.6");
+            // Without its equipment part the charm stands for a consumable: it fits no slot.
+            SYVILIODatabase.GetItem("charm_luck").components.Clear();
             session.Do("press RightHand");
             session.Do("wait 0.6");
             Assert.Contains("EquipmentChangeMenu: CurrentItem Iron Sword", session.Do("show"));

@@ -98,22 +98,21 @@ namespace SYVILIO.PartyConfiguration
 
         private bool IsWeaponOrShield(ItemId itemId)
         {
-            // Assumes every item passed in has an EquippableItemComponent, otherwise eItem is
-            // null.
+            // Items without an EquippableItemComponent, such as consumables, fit no slot.
             var eItem = SYVILIODatabase.GetItem(itemId).GetComponent<EquippableItemComponent>();
-            return eItem.equipmentType is EquipmentType.Weapon or EquipmentType.Shield;
+            return eItem?.equipmentType is EquipmentType.Weapon or EquipmentType.Shield;
         }
 
         private bool IsArmor(ItemId itemId)
         {
             var eItem = SYVILIODatabase.GetItem(itemId).GetComponent<EquippableItemComponent>();
-            return eItem.equipmentType is EquipmentType.Armor;
+            return eItem?.equipmentType is EquipmentType.Armor;
         }
 
         private bool IsAccessory(ItemId itemId)
         {
             var eItem = SYVILIODatabase.GetItem(itemId).GetComponent<EquippableItemComponent>();
-            return eItem.equipmentType is EquipmentType.Accessory;
+            return eItem?.equipmentType is EquipmentType.Accessory;
         }
     }
 }
