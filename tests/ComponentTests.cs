@@ -283,7 +283,7 @@ namespace Tests
             foreach (StringBuilder copy in frames)
             {
                 List<string> runs = Regex.Matches(copy.ToString(), @"P+|\.+").Select(m => m.Value).ToList();
-                Assert.InRange(runs[0].Count(c => c == 'P'), 60, 240);
+                Assert.InRange(runs[0].Length, 1, 121);
                 foreach (string run in runs.Skip(1).SkipLast(1))
                 {
                     Assert.InRange(run.Length, run[0] == 'P' ? 118 : 58, run[0] == 'P' ? 122 : 182);

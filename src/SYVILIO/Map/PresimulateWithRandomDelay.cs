@@ -37,7 +37,7 @@ namespace SYVILIO.Map
 
             // The random roll covers the longest duration plus the width of the delay range. For
             // example, a duration of 2 and delays from 1 to 3 roll from 0 to 4. Rolls under 2
-            // start mid-effect, and the rest play from the beginning.
+            // start mid-effect and then idle, and the rest idle for the part past 2 before playing.
             float simulateTime = Random.Range(0f, maxDuration + (this.maxDelayAfter - this.minDelayAfter));
             if (simulateTime < maxDuration)
             {
@@ -46,10 +46,11 @@ namespace SYVILIO.Map
                     ps.Simulate(simulateTime);
                     ps.Play();
                 }
+                this._timer = Random.Range(this.minDelayAfter, this.maxDelayAfter);
             }
             else
             {
-                this.Play();
+                this._timer = simulateTime - maxDuration;
             }
         }
 
