@@ -174,7 +174,7 @@ public class ParticleSystemScaler : MonoBehaviour
                 emissionModule.rateOverTimeMultiplier = systemParams.rateOverTimeMultiplier * scale;
             }
 
-            if (scalers.HasFlag(Scalers.BurstCount))
+            if (scalers.HasFlag(Scalers.BurstCount) && emissionModule.burstCount > 0)
             {
                 // We assume we're only modifying the burst on index 0 here
                 ParticleSystem.Burst burst = emissionModule.GetBurst(0);
