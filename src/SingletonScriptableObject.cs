@@ -25,7 +25,10 @@ public abstract class SingletonScriptableObject<T> : ScriptableObject where T : 
                 {
                     Debug.LogError($"Could not find singleton ScriptableObject of type {typeof(T)} with name {name}!");
                 }
-                (_instance as SingletonScriptableObject<T>).OnInitialize();
+                else
+                {
+                    (_instance as SingletonScriptableObject<T>).OnInitialize();
+                }
             }
             return _instance;
         }
