@@ -72,7 +72,10 @@ public class PoolManager : MonoBehaviour
 
         Poolable poolable = prefab.GetComponent<Poolable>();
         if (poolable == null)
+        {
             Debug.LogError($"Tried to get prefab {prefab} from pool, but it doesn't have a {nameof(Poolable)} component!");
+            return null;
+        }
 
         return Instance.GetPool(poolable).GetDeactivatedObject().GetComponent<T>();
     }
@@ -136,6 +139,13 @@ public class PoolManager : MonoBehaviour
             // The index is passed through unchanged. What -1 means is decided by each Pool.
             pair.Value.FreeAllObjects(sceneIndexToUnload);
         }
+    }
+
+    private void OnEnable()
+    {
+        // Takes the instance back after a disable; on first enable Awake has already set it.
+        if (Instance == null)
+            Instance = this;
     }
 
     private void OnDisable()
