@@ -78,9 +78,8 @@ namespace SYVILIO.Meta {
             yield return new ValueDropdownItem("<none>", string.Empty);
             foreach (Item item in SYVILIODatabase.Instance.items) {
 
-                // Shows only the first five characters of the id; an id shorter than five
-                // characters throws.
-                yield return new ValueDropdownItem($"{item.category}/{item.name} ({item.id.Substring(0, 5)})", item.id);
+                // Shows at most the first five characters of the id.
+                yield return new ValueDropdownItem($"{item.category}/{item.name} ({item.id.Substring(0, Mathf.Min(5, item.id.Length))})", item.id);
             }
         }
     }
