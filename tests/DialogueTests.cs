@@ -182,5 +182,18 @@ namespace Tests
             DialogueStage.Instance.SetActors(new List<string> { "Vex", "Nobody", "Nola" });
             Assert.Equal(new[] { "Vex" }, DialogueStage.Instance.actorsOnStage);
         }
+
+        [Fact]
+        public void ALaterBackgroundOrActorWinsOverTheLoadOrFadeStillRunning()
+        {
+            Session session = RunInk("=== K ===\n#bg: BG_Office\n#actor: Vex\nFirst.\n#bg: BG_Street\nSecond.\n* [Back] -> O\n" +
+                "=== O ===\n#bg: BG_Office\nThird.\n-> END\n", "K", new List<string>(), new List<string>());
+            // Back to the office just as the fade-out ends: the office is unloaded, the street is loading.
+            session.Do("click");
+            session.Do("wait 0.5");
+            session.Do("press Choice0");
+            session.Do("wait 1.5");
+            Assert.True(Loaded("BG_Office") && !Loaded("BG_Street"));
+        }
     }
 }

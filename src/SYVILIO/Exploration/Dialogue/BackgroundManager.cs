@@ -65,6 +65,9 @@ namespace SYVILIO.Exploration.Dialogue
             if (backgroundToFadeOut >= 0)
             {
                 logger.LogVerbose($"Begin unload {backgroundToFadeOut}");
+                // Reported as soon as asked for: a cancel does not stop the unload, so a later
+                // transition must not unload this scene again.
+                OnTransitionOccurred?.Invoke(-1);
                 // The old scene is fully unloaded before the new one loads, so both are never
                 // loaded together.
                 yield return SceneManager.UnloadSceneAsync(backgroundToFadeOut);
@@ -73,14 +76,14 @@ namespace SYVILIO.Exploration.Dialogue
 
             // Start loading the next one
             logger.LogVerbose($"Begin load {backgroundToFadeIn}");
+            // Reports the new build index so the manager records it as the current background,
+            // already while it loads: a cancel does not stop the load either.
+            OnTransitionOccurred?.Invoke(backgroundToFadeIn);
             yield return SceneManager.LoadSceneAsync(
                 backgroundToFadeIn,
                 LoadSceneMode.Additive
             );
             logger.LogVerbose($"Finish load {backgroundToFadeIn}");
-
-            // Reports the new build index so the manager records it as the current background.
-            OnTransitionOccurred?.Invoke(backgroundToFadeIn);
 
             // Start the scene fading in
             _currentPlaying = backgroundManager.fadeInDirector;
@@ -172,8 +175,8 @@ namespace SYVILIO.Exploration.Dialogue
                     if (_transitionHandler.isTransitioning) _transitionHandler.CancelTransition();
                     _transitionHandler.backgroundManager = this;
                     _transitionHandler.backgroundToFadeIn = bg.scene.BuildIndex;
-                    // Uses the index last confirmed by OnTransitionOccurred; a cancelled
-                    // transition leaves it unchanged.
+                    // Uses the index last reported by OnTransitionOccurred, which follows the
+                    // unload and load asked for, even by a cancelled transition.
                     _transitionHandler.backgroundToFadeOut = _currentBackgroundIndex;
                     _transitionHandler.logger = _logger;
                     _transitionHandler.DoTransition();
