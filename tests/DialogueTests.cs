@@ -194,6 +194,12 @@ namespace Tests
             session.Do("press Choice0");
             session.Do("wait 1.5");
             Assert.True(Loaded("BG_Office") && !Loaded("BG_Street"));
+
+            // Back to the actor on stage while the fade to another is still running.
+            Story.stageUi.SetCurrentActors(new List<string> { "Nola" }, null);
+            Story.stageUi.SetCurrentActors(new List<string> { "Vex" }, null);
+            session.Do("wait 1.5");
+            Assert.Equal(new[] { "Vex" }, DialogueStage.Instance.actorsOnStage);
         }
     }
 }

@@ -85,6 +85,9 @@ namespace SYVILIO.Exploration.Dialogue
 
         public void SetCurrentActors(List<string> actors, TweenCallback OnComplete)
         {
+            // Completing the old sequence runs its actor update and callback at once, so the stage
+            // is compared and changed only after a pending fade has landed.
+            if (_sequence != null) _sequence.Complete();
             // A match completes right away, with no fade and no change of name text.
             if (dialogueStage.ActorNamesMatch(actors))
             {
@@ -93,9 +96,6 @@ namespace SYVILIO.Exploration.Dialogue
                 return;
             }
 
-            // Completing the old sequence runs its actor update and callback at once before the
-            // new one begins.
-            if (_sequence != null) _sequence.Complete();
             _sequence = DOTween.Sequence();
             // Fades out, swaps actors while hidden, then fades back in. The image slides from -10
             // to +10 around its origin over 0.5s each way.
