@@ -178,9 +178,9 @@ namespace Tests
             session.Do("wait 1.5");
             Assert.True(Loaded("BG_Office") && !Loaded("BG_Street"));
 
-            // An unknown actor stops the list there.
+            // An unknown actor is skipped; the actors after it still come on stage.
             DialogueStage.Instance.SetActors(new List<string> { "Vex", "Nobody", "Nola" });
-            Assert.Equal(new[] { "Vex" }, DialogueStage.Instance.actorsOnStage);
+            Assert.Equal(new[] { "Vex", "Nola" }, DialogueStage.Instance.actorsOnStage);
         }
 
         [Fact]

@@ -59,7 +59,7 @@ namespace SYVILIO.Exploration.Dialogue
             // resized.
             if (tex == null || tex.width != Screen.width || tex.height != Screen.height)
             {
-                if (tex != null) GameObject.Destroy(tex);
+                if (tex != null) Util.Destroy(tex);
                 tex = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
                 tex.name = "Dialogue Stage RenderTexture";
                 camera.targetTexture = tex;
@@ -90,9 +90,7 @@ namespace SYVILIO.Exploration.Dialogue
                 if (!DialogueActorDatabase.Instance.TryGetActor(name, out var profile))
                 {
                     Debug.LogError($"Tried to set actor {name} on stage, but it has no display assigned");
-                    // One unknown name stops the loop, so later actors are not spawned and
-                    // actorsOnStage lists only those spawned before it.
-                    return;
+                    continue;
                 }
 
                 _logger.LogVerbose($"Spawning {profile.display} on stage for name {name}");
