@@ -64,6 +64,7 @@ namespace SYVILIO.Exploration.Map
         {
             gameObject.SetActive(true);
 
+            cancelButton.onClick.RemoveAllListeners();
             cancelButton.onClick.AddListener(OnCancel);
 
             UpdateButtons();
@@ -109,7 +110,8 @@ namespace SYVILIO.Exploration.Map
                 missionButtons[i].subTextLabel.text  = LocalizationManager.GetTermTranslation(m.subText);
 
                 // m is declared inside the loop, so each lambda captures its own mission rather
-                // than the last one.
+                // than the last one. The listener of an earlier Show is removed first.
+                missionButtons[i].button.onClick.RemoveAllListeners();
                 missionButtons[i].button.onClick.AddListener(() => OnButtonClick(m));
             }
         }
