@@ -194,7 +194,8 @@ namespace Tests
             Play(session, "wait 1.5", "press EndTurn", "click", "wait 8",
                 "press Attack", "cell 2 3", "click", "wait 2", "press EndTurn", "click",
                 "press Attack", "cell 2 1", "click", "wait 2", "press EndTurn", "click", "wait 8",
-                "press Attack", "cell 2 3", "click", "wait 1");
+                // Aria, the fastest, comes round once more before Bram.
+                "press EndTurn", "click", "press Attack", "cell 2 3", "click", "wait 1");
             Assert.Equal(CombatOutcome.Won, Model.combatOutcome.value);
             Assert.True(CinematicManager.Instance.IsPlayingCinematic);
 
@@ -242,14 +243,21 @@ namespace Tests
         public void TurnOrder_FinishedTurnRotatesAndDeadUnitsLeave()
         {
             Session session = Open("thymeria-1");
+            // With an empty meter Guard 2 needs longer than Aria after her turn: she goes back in before it.
+            Unit("Guard 2").atbMeter = 0f;
             EndTurn(session);
             TurnOrder turnOrder = Model.turnOrder;
             Assert.Equal("Thug 1", turnOrder.current.Value.combatUnit.name);
-            Assert.Equal("Aria", turnOrder.order.Last().combatUnit.name);
+            Assert.Equal(new[] { "Aria", "Guard 2" }, turnOrder.order.Skip(5).Select(o => o.combatUnit.name));
             Assert.Equal(1f, Unit("Thug 1").atbMeter, 3);
 
             Unit("Guard 1").actor.health.DealDebugDamage(99f);
             Assert.DoesNotContain(turnOrder.order, o => o.combatUnit.name == "Guard 1");
+
+            // A lone entry finishes its turn and stays current.
+            turnOrder.order.RemoveRange(1, turnOrder.order.Count - 1);
+            turnOrder.AdvanceTurn();
+            Assert.Equal("Thug 1", turnOrder.current.Value.combatUnit.name);
         }
 
         [Fact]

@@ -68,9 +68,10 @@ namespace SYVILIO.Combat
                 }
                 allUnits.Add(unit);
             }
-            // Sorting by name makes the unit list independent of the order FindObjectsByType
-            // returns.
+            // Sorting by name makes the unit list and the slots' party order independent of the
+            // order FindObjectsByType returns.
             allUnits.Sort((CombatUnit x, CombatUnit y) => x.name.CompareTo(y.name));
+            preInitializedUnits.Sort((CombatUnit x, CombatUnit y) => x.name.CompareTo(y.name));
 
             List<Unit> playerUnits = GameSessionManager.Instance.playerData.party.units;
 

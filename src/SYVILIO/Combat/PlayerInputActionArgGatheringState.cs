@@ -10,13 +10,13 @@ namespace SYVILIO.Combat {
 public class PlayerInputActionArgGatheringState : PlayerInputState
 {
     /// <summary>
-    /// Peek throws on an empty stack, so this must only be read while a sub-state is active.
+    /// With no sub-state active, as for an action with no arguments, no cell can be selected.
     /// </summary>
     public override bool allowCellSelection
     {
         get
         {
-            return stateStack.Peek().allowCellSelection;
+            return stateStack.Count > 0 && stateStack.Peek().allowCellSelection;
         }
     }
 
@@ -40,17 +40,21 @@ public class PlayerInputActionArgGatheringState : PlayerInputState
         playerInputModel.selectedAction.value = unitAction;
         playerInputModel.state.value = PlayerInputModel.State.SelectingTargets;
         
-        // Sub-states are pushed only when this state is first pushed, not when it is re-entered
-        // after a state above it pops.
+        // Sub-states are pushed only when this state is first pushed. When it is re-entered after
+        // a state above it pops, the top sub-state is entered again and its argument is chosen anew.
         if (pushed)
         {
             PushNextOrFinish();
+        }
+        else if (stateStack.Count > 0)
+        {
+            gatheredParameters.RemoveAt(gatheredParameters.Count - 1);
+            stateStack.Peek().OnEnterState();
         }
     }
 
     public override void Update()
     {
-        // There is no return after PopState, so Peek below still runs during this frame.
         if (unitAction.arguments == null || unitAction.arguments.Count == 0)
         {
             if (logger.v1)
@@ -58,6 +62,7 @@ public class PlayerInputActionArgGatheringState : PlayerInputState
                 logger.LogVerbose($"In action arg gathering state with no action args, backing out");
             }
             playerInputController.PopState();
+            return;
         }
 
         if (logger.v3)

@@ -46,10 +46,11 @@ public class PlayerInputActionExecutionState : PlayerInputState
     
     public override void Update()
     {
-        // On cancel this pops back. Finished is still checked afterwards in the same frame.
+        // On cancel this pops back.
         if (playerInputModel.executingActionInstance.value.state.value == UnitActionInstance.State.Canceled)
         {
             playerInputController.PopState();
+            return;
         }
         
         if (playerInputModel.executingActionInstance.value.state.value == UnitActionInstance.State.Finished)

@@ -39,14 +39,15 @@ namespace SYVILIO.Combat
 
         public override void Update()
         {
-            // When the unit this state depends on is gone, the state pops itself. The facing
-            // update below still runs for this frame.
+            // When the unit this state depends on is gone, the state pops itself and does nothing
+            // more.
             if (placingUnit)
             {
                 if (playerInputModel.unitToBePlaced.value == null)
                 {
                     Debug.LogWarning($"In facing selection state with no unit selected, backing out");
                     playerInputController.PopState();
+                    return;
                 }
             }
             else
@@ -55,6 +56,7 @@ namespace SYVILIO.Combat
                 {
                     Debug.LogWarning($"In facing selection state with no unit selected, backing out");
                     playerInputController.PopState();
+                    return;
                 }
             }
 

@@ -36,6 +36,7 @@ namespace SYVILIO.Combat
             {
                 Debug.LogWarning($"In unit selected state with no unit selected, backing out");
                 playerInputController.PopState();
+                return;
             }
 
             if (UnityEngine.Input.GetMouseButtonDown(1))

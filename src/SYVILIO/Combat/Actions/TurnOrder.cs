@@ -182,8 +182,8 @@ namespace SYVILIO.Combat.Actions
         }
 
         /// <summary>
-        /// Optionally finishes the current orderable's turn, moving a CombatUnit to the back
-        /// of the order, then advances all ATB meters by the time until the next orderable activates.
+        /// Optionally finishes the current orderable's turn, putting a CombatUnit back into the
+        /// order by its time to activation, then advances all ATB meters by the time until the next orderable activates.
         /// </summary>
         /// <returns>Time units to pass for this turn advancement</returns>
         public float AdvanceTurn(bool finishCurrent = true)
@@ -216,9 +216,7 @@ namespace SYVILIO.Combat.Actions
 
             logger.LogVerbose($"[TurnOrder.FinishCurrentTurn] Removing orderable at top of stack: {order[0]}");
             order.RemoveAt(0);
-            // Reads order[0] after the removal, so this line throws when the removed entry was the
-            // only one.
-            logger.LogVerbose($"[TurnOrder.FinishCurrentTurn] New current: {order[0]}");
+            logger.LogVerbose($"[TurnOrder.FinishCurrentTurn] New current: {current}");
 
             if (orderable.combatUnit != null)
             {
@@ -227,7 +225,7 @@ namespace SYVILIO.Combat.Actions
                 // action leaves the order here.
                 orderable.combatUnit.atbMeter = 0;
 
-                order.Add(orderable);
+                InsertNewTurnOrderable(orderable);
             }
         }
 
@@ -286,13 +284,12 @@ namespace SYVILIO.Combat.Actions
         }
 
         /// <summary>
-        /// Returns true only when both fields are set, while the constructors always leave one of
-        /// them null.
+        /// True when either a unit or a delayed action is set; the constructors set one of them.
         /// </summary>
         public bool IsValid()
         {
             return combatUnit != null
-                && delayedAction != null;
+                || delayedAction != null;
         }
 
         public float GetTimeUnitsUntilActivation()

@@ -36,7 +36,7 @@ namespace SYVILIO.Combat.UI {
         }
 
         /// <summary>
-        /// Submenu buttons carry no action and are always interactable as left.
+        /// Submenu buttons carry no action and are always interactable.
         /// </summary>
         public void Initialize(ActionSubmenuMode mode, Job job, Action<UnitActionButton> OnClick) {
             gameObject.SetActive(job != null);
@@ -44,6 +44,7 @@ namespace SYVILIO.Combat.UI {
             _action = null;
             _onClick = OnClick;
             if (job != null) {
+                button.interactable = true;
                 text.text = job.abilityUseName;
             }
         }
