@@ -47,8 +47,6 @@ public class ObjectShake : MonoBehaviour
 
         if (trauma > 0)
         {
-            float scalar = trauma;
-
             // Perlin output of roughly 0..1 is mapped to roughly -1..1; each channel reads a
             // different noise row so they move independently.
             float rotationNoise = (Mathf.PerlinNoise(time * frequency, 0) - 0.5f) * 2;
@@ -56,10 +54,10 @@ public class ObjectShake : MonoBehaviour
             float yOffsetNoise = (Mathf.PerlinNoise(time * frequency, 29) - 0.5f) * 2;
 
             // Example: trauma 0.5, maxAngle 6, noise 1 gives 3 degrees.
-            float rotationOffset = maxAngle * scalar * rotationNoise;
+            float rotationOffset = maxAngle * trauma * rotationNoise;
 
-            Vector2 positionOffset = new Vector2(maxOffset * scalar * xOffsetNoise,
-                                                 maxOffset * scalar * yOffsetNoise);
+            Vector2 positionOffset = new Vector2(maxOffset * trauma * xOffsetNoise,
+                                                 maxOffset * trauma * yOffsetNoise);
 
             if (objectToShakeRectTransform != null)
                 objectToShakeRectTransform.anchoredPosition = originalLocalPosition.two() + Vector2.right * positionOffset.x + Vector2.up * positionOffset.y;
