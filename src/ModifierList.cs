@@ -54,11 +54,11 @@ public class ModifierList
         foreach (var add in adds)
             multiplier += add; 
 
-        foreach (var muls in multipliers)
-            multiplier *= muls;
+        foreach (var factor in multipliers)
+            multiplier *= factor;
 
-        foreach (var add in flats)
-            baseValue += add;
+        foreach (var flat in flats)
+            baseValue += flat;
 
         if (setHasValue)
             baseValue = set;
