@@ -29,8 +29,8 @@ public class WeightedSampler<T>
         while (set.Count > 0)
         {
             // The total is recomputed every pass because removed items no longer count toward it.
-            float num = set.Sum(GetWeight);
-            float point = (float)random.NextDouble() * num;
+            float totalWeight = set.Sum(GetWeight);
+            float point = (float)random.NextDouble() * totalWeight;
             T objectBasedOnWeights = set.GetObjectBasedOnWeights(point, GetWeight);
             set.Remove(objectBasedOnWeights);
             yield return objectBasedOnWeights;
