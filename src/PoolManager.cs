@@ -26,7 +26,7 @@ public class PoolManager : MonoBehaviour
         Pool thisPool = Instance.GetPool(prefab);
         Poolable poolable = thisPool.GetDeactivatedObject();
         // With a null componentType the Poolable itself is returned.
-        Component component = poolable as Component;
+        Component component = poolable;
 
         if (componentType != null)
         {
