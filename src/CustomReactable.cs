@@ -36,7 +36,7 @@ public class CustomReactable<T> : ReadOnlyReactable<T> {
 
         // A Reactable argument is compared by its held value; anything else is compared directly
         // against the value.
-        if (obj as Reactable<T> is var binding && (object)binding != null) {
+        if (obj is Reactable<T> binding) {
             return _value.Equals(binding._value);
         }
 
