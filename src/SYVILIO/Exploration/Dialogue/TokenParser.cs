@@ -8,30 +8,30 @@ namespace SYVILIO.Exploration.Dialogue
     /// </summary>
     public struct TokenParser
     {
-        public string s;
+        public string text;
         int _index;
         
-        public TokenParser(string s)
+        public TokenParser(string text)
         {
-            this.s = s;
+            this.text = text;
             // Starts at -1 so the first token begins at character 0.
             _index = -1;
         }
 
         public ReadOnlySpan<char> UntilEnd()
         {
-            ReadOnlySpan<char> contents = s.AsSpan(_index + 1, s.Length - _index - 1).Trim();
-            _index = s.Length - 1;
+            ReadOnlySpan<char> contents = text.AsSpan(_index + 1, text.Length - _index - 1).Trim();
+            _index = text.Length - 1;
             return contents;
         }
 
-        public ReadOnlySpan<char> NextToken(char c)
+        public ReadOnlySpan<char> NextToken(char separator)
         {
             // With no further separator, the rest of the string is returned as the final token.
-            int index = s.IndexOf(c, _index + 1);
+            int index = text.IndexOf(separator, _index + 1);
             if(index < 0) return UntilEnd();
 
-            ReadOnlySpan<char> contents = s.AsSpan(_index  + 1, index - _index - 1).Trim();
+            ReadOnlySpan<char> contents = text.AsSpan(_index  + 1, index - _index - 1).Trim();
             _index = index;
 
             return contents;
@@ -39,7 +39,7 @@ namespace SYVILIO.Exploration.Dialogue
         
         public bool HasNextToken()
         {
-            return _index < s.Length - 1;
+            return _index < text.Length - 1;
         }
     }
 }
