@@ -126,17 +126,17 @@ namespace SYVILIO.Exploration.Dialogue
             var fadeValue = fadeIn ? 1f : 0f;
             var shiftValue = fadeIn ? SHIFT_AMOUNT : -SHIFT_AMOUNT;
                 
-            var t1 = canvasGroup.DOFade(fadeValue, FADE_TIME);
+            var fadeTween = canvasGroup.DOFade(fadeValue, FADE_TIME);
             if (join)
-                _sequence.Join(t1);
+                _sequence.Join(fadeTween);
             else
-                _sequence.Append(t1);
+                _sequence.Append(fadeTween);
 
-            var t2 = image.rectTransform.DOAnchorPosX(_originAnchorX + shiftValue, FADE_TIME);
-            _sequence.Join(t2);
+            var shiftTween = image.rectTransform.DOAnchorPosX(_originAnchorX + shiftValue, FADE_TIME);
+            _sequence.Join(shiftTween);
             if (OnComplete != null)
             {
-                t1.OnComplete(OnComplete);
+                fadeTween.OnComplete(OnComplete);
             }
         }
         
