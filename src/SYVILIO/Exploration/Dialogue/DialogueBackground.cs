@@ -21,8 +21,7 @@ namespace SYVILIO.Exploration.Dialogue
             var mousePosition = Input.mousePosition - new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             // Each axis is normalised to -1..1 and negated, so the backdrop moves opposite to the
             // mouse by up to movementAmount. With the default 75, the right edge gives x = -75.
-            var percentage = (new Vector2(mousePosition.x / (Screen.width / 2f), mousePosition.y / (Screen.height / 2f))) * -movementAmount;
-            return percentage;
+            return (new Vector2(mousePosition.x / (Screen.width / 2f), mousePosition.y / (Screen.height / 2f))) * -movementAmount;
         }
 
         void OnEnable()
