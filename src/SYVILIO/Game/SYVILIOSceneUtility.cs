@@ -13,15 +13,15 @@ namespace SYVILIO.Game
         /// </summary>
         public static int GetBuildIndexBySceneName(string sceneName)
         {
-            int buildScenes = SceneManager.sceneCountInBuildSettings;
-            for (int n = 0; n < buildScenes; n++)
+            int buildSceneCount = SceneManager.sceneCountInBuildSettings;
+            for (int buildIndex = 0; buildIndex < buildSceneCount; buildIndex++)
             {
-                string scenePath = SceneUtility.GetScenePathByBuildIndex(n);
+                string scenePath = SceneUtility.GetScenePathByBuildIndex(buildIndex);
                 int slash = scenePath.LastIndexOf('/');
                 int dot = scenePath.LastIndexOf('.');
                 if (scenePath.Substring(slash + 1, dot - slash -1).Equals(sceneName))
                 {
-                    return n;
+                    return buildIndex;
                 }
             }
 
