@@ -101,18 +101,18 @@ namespace SYVILIO.Exploration.Map
                     continue;
                 }
                 
-                var m = missions[i];
+                var mission = missions[i];
                 // A button hidden as spare by an earlier Show is shown again once its mission unlocks.
                 missionButtons[i].gameObject.SetActive(true);
                 if (i > 0) filigrees[i-1].SetActive(true);
 
-                missionButtons[i].mainTextLabel.text = LocalizationManager.GetTermTranslation(m.mainText);
-                missionButtons[i].subTextLabel.text  = LocalizationManager.GetTermTranslation(m.subText);
+                missionButtons[i].mainTextLabel.text = LocalizationManager.GetTermTranslation(mission.mainText);
+                missionButtons[i].subTextLabel.text  = LocalizationManager.GetTermTranslation(mission.subText);
 
-                // m is declared inside the loop, so each lambda captures its own mission rather
-                // than the last one. The listener of an earlier Show is removed first.
+                // mission is declared inside the loop, so each lambda captures its own mission
+                // rather than the last one. The listener of an earlier Show is removed first.
                 missionButtons[i].button.onClick.RemoveAllListeners();
-                missionButtons[i].button.onClick.AddListener(() => OnButtonClick(m));
+                missionButtons[i].button.onClick.AddListener(() => OnButtonClick(mission));
             }
         }
 
