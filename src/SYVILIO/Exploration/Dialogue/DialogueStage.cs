@@ -130,9 +130,9 @@ namespace SYVILIO.Exploration.Dialogue
         /// </summary>
         static List<Transform> _cachedTransforms = new();
 
-        static void SetLayerOnAll(GameObject obj, int layer)
+        static void SetLayerOnAll(GameObject root, int layer)
         {
-            obj.GetComponentsInChildren(true, _cachedTransforms);
+            root.GetComponentsInChildren(true, _cachedTransforms);
             foreach (var t in _cachedTransforms)
             {
                 t.gameObject.layer= layer;
