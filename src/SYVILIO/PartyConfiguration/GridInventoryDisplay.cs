@@ -92,12 +92,11 @@ namespace SYVILIO.PartyConfiguration
             for (int index = 0; index < slots.Count; index++)
             {
                 var rect = slots[index].transform as RectTransform;
-                // Despite the names, rowIndex is the column position and columnIndex is the row.
-                var rowIndex = index % columns;
-                var columnIndex = index / columns;
+                var columnIndex = index % columns;
+                var rowIndex = index / columns;
 
-                rect.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, (slotSize.x + columnPadding) * rowIndex, slotSize.x);
-                rect.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, (slotSize.y + rowPadding) * columnIndex, slotSize.y);
+                rect.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, (slotSize.x + columnPadding) * columnIndex, slotSize.x);
+                rect.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, (slotSize.y + rowPadding) * rowIndex, slotSize.y);
             }
         }
     }
