@@ -20,9 +20,9 @@ namespace SYVILIO.PartyConfiguration
         {
             // Only slots present at Start are wired up.
             var equipmentSlots = GetComponentsInChildren<PartyConfigurationEquipmentSlot>();
-            foreach(var puelement in equipmentSlots)
+            foreach(var equipmentSlot in equipmentSlots)
             {
-                puelement.OnClick += OnEquipmentSlotClick;
+                equipmentSlot.OnClick += OnEquipmentSlotClick;
             }
         }
 
