@@ -30,7 +30,7 @@ namespace SYVILIO.PartyConfiguration
             // cell boundaries fall between members.
             Vector3 gridBounds =
                 grid.transform.position
-                - ((float)grid.unitsPerRow * grid.columnInterval) / 2f
+                - (grid.unitsPerRow * grid.columnInterval) / 2f
                 - grid.rowInterval / 2f;
 
             Vector3 offsetFromGridOrigin = mapPosition - gridBounds;
