@@ -28,12 +28,12 @@ namespace SYVILIO.PartyConfiguration
             PartyConfigurationOverviewGrid grid = viewModel.grid;
             // Corner of the grid: the centre minus half a full row's width and half a row step, so
             // cell boundaries fall between members.
-            Vector3 gridBounds =
+            Vector3 gridOrigin =
                 grid.transform.position
                 - (grid.unitsPerRow * grid.columnInterval) / 2f
                 - grid.rowInterval / 2f;
 
-            Vector3 offsetFromGridOrigin = mapPosition - gridBounds;
+            Vector3 offsetFromGridOrigin = mapPosition - gridOrigin;
 
             // Projecting onto the interval and dividing by its squared length gives the offset in
             // cells, e.g. 2.7 floors to row 2. Offsets before the corner give negative indices.
