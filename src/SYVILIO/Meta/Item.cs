@@ -38,7 +38,7 @@ namespace SYVILIO.Meta {
         /// </summary>
         public T GetComponent<T>() where T : class, IItemComponent {
             foreach (var component in components) {
-                if ((component).GetType() == typeof(T))
+                if (component.GetType() == typeof(T))
                     return component as T;
             }
 
@@ -47,7 +47,7 @@ namespace SYVILIO.Meta {
 
         public bool HasComponent<T>() where T : class, IItemComponent {
             foreach (var component in components) {
-                if ((component).GetType() == typeof(T)) {
+                if (component.GetType() == typeof(T)) {
                     return true;
                 }
             }
