@@ -77,9 +77,9 @@ namespace SYVILIO.Meta
         /// </summary>
         private static void InitializeMap<T>(List<T> list, Dictionary<string, T> map) where T:IDatabaseEntry
         {
-            foreach (var n in list)
+            foreach (var entry in list)
             {
-                map[n.id] = n;
+                map[entry.id] = entry;
             }
         }
 
