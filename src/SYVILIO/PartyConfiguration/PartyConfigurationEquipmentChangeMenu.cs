@@ -67,11 +67,11 @@ namespace SYVILIO.PartyConfiguration
         private void OnItemSelected(ItemStack itemStack)
         {
             // Does nothing unless both a member and a slot are selected.
-            if (viewModel.selectedPartyMemberIndex.value is int i)
+            if (viewModel.selectedPartyMemberIndex.value is int unitIndex)
             {
                 if(viewModel.selectedEquipmentSlot.value is EquipmentSlot slot)
                 {
-                    viewModel.partyQuerier.EquipFromInventory(i, slot, itemStack.itemId);
+                    viewModel.partyQuerier.EquipFromInventory(unitIndex, slot, itemStack.itemId);
                 }
             }
         }
