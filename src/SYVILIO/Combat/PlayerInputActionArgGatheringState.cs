@@ -166,7 +166,7 @@ public class PlayerInputActionArgGatheringState : PlayerInputState
         switch (unitActionArgument.type)
         {
             case UnitActionArgument.Type.TargetRadius:
-                SetState(new PlayerInputTargetSelectionState(this, unitActionArgument, combatEncounterModel));
+                PushState(new PlayerInputTargetSelectionState(this, unitActionArgument, combatEncounterModel));
                 break;
         }
     }
@@ -174,7 +174,7 @@ public class PlayerInputActionArgGatheringState : PlayerInputState
     /// <summary>
     /// The previous sub-state is exited but stays on the stack, so PopState can re-enter it.
     /// </summary>
-    private void SetState(PlayerInputActionArgState state)
+    private void PushState(PlayerInputActionArgState state)
     {
         if (stateStack.Count > 0)
         {

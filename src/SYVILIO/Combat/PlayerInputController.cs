@@ -104,7 +104,7 @@ namespace SYVILIO.Combat
                     combatEncounterModel,
                     combatEncounterModel.activeDelayedAction.value.action);
 
-                SetState(state);
+                PushState(state);
             }
         }
 
@@ -161,7 +161,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputUnitPlacementUnitSelectionState(this, combatEncounterModel);
-            SetState(state);
+            PushState(state);
         }
 
         public void PushUnitPlacementFacingState(CombatUnit placedUnit)
@@ -172,7 +172,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputFacingSelectionState(this, combatEncounterModel, placedUnit, true);
-            SetState(state);
+            PushState(state);
         }
 
         public void BeginCombat()
@@ -191,7 +191,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputActionSelectionState(this, combatEncounterModel);
-            SetState(state);
+            PushState(state);
         }
 
         public void PushNonActionableUnitSelectedState(Vector2Int unitSelection)
@@ -202,7 +202,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputNonActionableUnitSelectedState(this, combatEncounterModel, unitSelection);
-            SetState(state);
+            PushState(state);
         }
 
         public void PushUnitSelectionState()
@@ -213,7 +213,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputUnitSelectionState(this, combatEncounterModel);
-            SetState(state);
+            PushState(state);
         }
 
         public void GatherActionRequirements(UnitAction unitAction)
@@ -224,7 +224,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputActionArgGatheringState(this, combatEncounterModel, unitAction);
-            SetState(state);
+            PushState(state);
         }
 
         public void StartExecutingAction(List<UnitActionParameter> parameters)
@@ -235,7 +235,7 @@ namespace SYVILIO.Combat
             }
 
             var state = new PlayerInputActionExecutionState(this, combatEncounterModel, parameters);
-            SetState(state);
+            PushState(state);
         }
 
         public void FinishExecutingAction()
@@ -258,7 +258,7 @@ namespace SYVILIO.Combat
                     }
 
                     var state = new PlayerInputActionSelectionState(this, combatEncounterModel);
-                    SetState(state);
+                    PushState(state);
                 }
                 else
                 {
@@ -268,7 +268,7 @@ namespace SYVILIO.Combat
                     }
 
                     var state = new PlayerInputFacingSelectionState(this, combatEncounterModel, combatEncounterModel.activeUnit.value, false);
-                    SetState(state);
+                    PushState(state);
                 }
             }
             else
@@ -296,10 +296,10 @@ namespace SYVILIO.Combat
         }
 
         /// <summary>
-        /// Despite its name, this pushes rather than replaces, so earlier states remain underneath
+        /// Pushes rather than replaces the current state, so earlier states remain underneath
         /// for PopState.
         /// </summary>
-        void SetState(PlayerInputState state)
+        void PushState(PlayerInputState state)
         {
             if (logger.v2)
             {
