@@ -49,7 +49,7 @@ namespace SYVILIO.Combat
         }
 
         /// <summary>
-        /// Despite its name, preInitializedUnits holds the units whose preinitialized flag is
+        /// uninitializedUnits holds the units whose preinitialized flag is
         /// false. Player-faction slots with no unitToLoad take party members in order. Slots beyond
         /// the party size are destroyed and removed from allUnits before the map is built.
         /// </summary>
@@ -57,28 +57,28 @@ namespace SYVILIO.Combat
         {
             IMapDataSource mapData = mapDataSource.GetComponent<IMapDataSource>();
 
-            List<CombatUnit> preInitializedUnits = new List<CombatUnit>();
+            List<CombatUnit> uninitializedUnits = new List<CombatUnit>();
             List<CombatUnit> allUnits = new List<CombatUnit>();
 
             foreach (CombatUnit unit in UnityEngine.Object.FindObjectsByType<CombatUnit>(FindObjectsSortMode.None))
             {
                 if (!unit.preinitialized)
                 {
-                    preInitializedUnits.Add(unit);
+                    uninitializedUnits.Add(unit);
                 }
                 allUnits.Add(unit);
             }
             // Sorting by name makes the unit list and the slots' party order independent of the
             // order FindObjectsByType returns.
             allUnits.Sort((CombatUnit x, CombatUnit y) => x.name.CompareTo(y.name));
-            preInitializedUnits.Sort((CombatUnit x, CombatUnit y) => x.name.CompareTo(y.name));
+            uninitializedUnits.Sort((CombatUnit x, CombatUnit y) => x.name.CompareTo(y.name));
 
             List<Unit> playerUnits = GameSessionManager.Instance.playerData.party.units;
 
             int playerUnitIndex = 0;
-            for (int i = 0; i < preInitializedUnits.Count; i++)
+            for (int i = 0; i < uninitializedUnits.Count; i++)
             {
-                CombatUnit unit = preInitializedUnits[i];
+                CombatUnit unit = uninitializedUnits[i];
                 if (unit._faction == "player" && unit.unitToLoad == null)
                 {
                     if (playerUnitIndex < playerUnits.Count)
