@@ -22,11 +22,10 @@ namespace SYVILIO.Combat
         /// </summary>
         public static Bounds GetCellWorldBounds(this Map map, Vector2Int location)
         {
-            Vector3 centerLocation = map.CellToWorldLocation(location);
-            Cell cell = map.GetCell(location);
+            Vector3 cornerLocation = map.CellToWorldLocation(location);
             
             return new Bounds(
-                centerLocation + new Vector3(map.cellSize.x, 0, map.cellSize.y) / 2,
+                cornerLocation + new Vector3(map.cellSize.x, 0, map.cellSize.y) / 2,
                 new Vector3(map.cellSize.x, 0, map.cellSize.y)
             );
         }
