@@ -316,7 +316,7 @@ namespace SYVILIO.Combat
                 // The path may end outside this turn's reach. The loop below keeps the last path
                 // cell that lies within reach, which is the furthest step toward the target.
                 MapUtilities.GetPath(map, currentLocation, closestToActiveUnit.Value,
-                    2,
+                    MapUtilities.TEMP_MAX_JUMP,
                     new MapUtilities.GetIsTraversableDelegate(moveAction.IsValidWalkLocation),
                     cachedMovePath);
 

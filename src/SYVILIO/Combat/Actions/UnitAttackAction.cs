@@ -51,7 +51,7 @@ namespace SYVILIO.Combat.Actions
 			output.Clear();
 			// Results land in the shared MapUtilities.defaultWalkInfo, so it must be read before
 			// any other range query runs.
-			MapUtilities.GetTilesInRange(map, executorLoc.Value, 1, 2, MapUtilities.AllTilesValid, MapUtilities.defaultWalkInfo);
+			MapUtilities.GetTilesInRange(map, executorLoc.Value, 1, MapUtilities.TEMP_MAX_JUMP, MapUtilities.AllTilesValid, MapUtilities.defaultWalkInfo);
 			foreach (var v in MapUtilities.defaultWalkInfo)
 			{
 				if (v.Key == executorLoc.Value)

@@ -57,7 +57,7 @@ namespace SYVILIO.Combat.Actions
 				return;
 			}
 			// Writes into the shared defaultWalkInfo; read it immediately.
-			MapUtilities.GetTilesInRange(map, executorLoc.Value, data.range, 2, MapUtilities.AllTilesValid, MapUtilities.defaultWalkInfo);
+			MapUtilities.GetTilesInRange(map, executorLoc.Value, data.range, MapUtilities.TEMP_MAX_JUMP, MapUtilities.AllTilesValid, MapUtilities.defaultWalkInfo);
 			foreach (var v in MapUtilities.defaultWalkInfo)
 			{
 				if (v.Key == executorLoc.Value)

@@ -58,7 +58,7 @@ namespace SYVILIO.Combat.Actions
 
             // The expansion lets units pass through allied and dead-enemy tiles, then the loop
             // below drops the tiles where the unit may not stop.
-            MapUtilities.GetTilesInRange(map, startLocation.Value, range, 2, IsValidWalkLocation, MapUtilities.defaultWalkInfo);
+            MapUtilities.GetTilesInRange(map, startLocation.Value, range, MapUtilities.TEMP_MAX_JUMP, IsValidWalkLocation, MapUtilities.defaultWalkInfo);
 
             // The keys are copied first because removing from a dictionary while enumerating it
             // would throw.
@@ -164,7 +164,7 @@ namespace SYVILIO.Combat.Actions
         {
             // The path is worked out at execution time with the same traversability rule used to
             // show the range.
-            MapUtilities.GetPath(combatEncounterModel.map, startLocation, targetLocation, 2, IsTileTraversable, tilePath);
+            MapUtilities.GetPath(combatEncounterModel.map, startLocation, targetLocation, MapUtilities.TEMP_MAX_JUMP, IsTileTraversable, tilePath);
 
             if (tilePath.Count == 0)
             {
