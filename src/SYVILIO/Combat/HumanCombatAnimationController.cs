@@ -68,12 +68,12 @@ namespace SYVILIO.Combat {
         private void OnHealthChanged(Health health, Health.Change change) {
             // Direction from the attacker to this unit, flattened to the ground plane as (x, z).
             var diff = Vector3.Normalize(transform.position - change.owner.transform.position);
-            var dirToAttacker = new Vector2(diff.x, diff.z);
+            var dirFromAttacker = new Vector2(diff.x, diff.z);
             var dirToRight = new Vector2(-diff.z, diff.x);
 
             // x is how far the attacker direction lines up with facing, y how far it lines up with
             // the facing's right-hand perpendicular; the larger absolute component picks the axis.
-            var infrontness = new Vector2(Vector2.Dot(dirToAttacker, combatUnit.motor.facing),
+            var infrontness = new Vector2(Vector2.Dot(dirFromAttacker, combatUnit.motor.facing),
                 Vector2.Dot(dirToRight, combatUnit.motor.facing));
 
             HitType hitType = HitType.Forward2;
