@@ -27,7 +27,6 @@ public class PlayerInputTargetSelectionState : PlayerInputActionArgState
         : base(actionArgGatherer, argument, combatEncounterModel) 
     {
         var map = combatEncounterModel.map;
-        var from = actionArgGatherer.unitAction.executor;
 
         argument.targetRadius.GetRangeAroundUnit(map, validTargetCells);
     }
