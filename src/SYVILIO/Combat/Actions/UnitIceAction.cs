@@ -157,15 +157,15 @@ namespace SYVILIO.Combat.Actions
                 fx.gameObject.SetActive(true);
 
 				// Deal damage when animation event triggers
-				var aer = fx.GetComponent<AnimationEventReceiver>();
+				var animEventReceiver = fx.GetComponent<AnimationEventReceiver>();
 				// Captures this tile's key so each effect damages its own cell.
-				aer.OnAnimationEvent += x => OnAnimationEvent(x, pair.Key);
+				animEventReceiver.OnAnimationEvent += x => OnAnimationEvent(x, pair.Key);
 
 				// Wait for end of timeline to signal the end of the side effects
-				var pd = fx.GetComponent<PlayableDirector>();
+				var director = fx.GetComponent<PlayableDirector>();
 				// Every spawned timeline is tracked so the action ends only after all of them
 				// finish.
-				timelineWaiter.AddPlayable(pd);
+				timelineWaiter.AddPlayable(director);
 
                 // Each tile's effect starts animationDelay apart; with 5 tiles the last starts
                 // about 1 s after the first.
