@@ -62,8 +62,8 @@ namespace SYVILIO.Combat.Actions
 
             // The keys are copied first because removing from a dictionary while enumerating it
             // would throw.
-            List<Vector2Int> list = new List<Vector2Int>(MapUtilities.defaultWalkInfo.Keys);
-            foreach (Vector2Int tile in list)
+            List<Vector2Int> reachedTiles = new List<Vector2Int>(MapUtilities.defaultWalkInfo.Keys);
+            foreach (Vector2Int tile in reachedTiles)
             {
                 if (GetPathTileStatus(map, tile) != MapUtilities.PathTileStatus.Traversable)
                 {
