@@ -158,7 +158,7 @@ namespace SYVILIO.Combat.Actions
                 tiles.Add(tile);
             }
 
-            // Invoke fire side effects
+            // Invoke bolt side effects
             var map = combatEncounterModel.map;
             Vector3 startCellCenter = map.CellToWorldCenterLocation(startLocation);
             var fx = PoolManager.Instance.GetPool(data.boltPrefab).GetDeactivatedObject();
