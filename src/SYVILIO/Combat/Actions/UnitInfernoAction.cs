@@ -187,7 +187,7 @@ namespace SYVILIO.Combat.Actions
                 {
                     Vector3 cellPosition = map.CellToWorldCenterLocation(cell.location);
                     Poolable poolable = PoolManager.Instance.GetPool(data.spawnOnEachDamagedUnit).GetDeactivatedObject(null, true);
-                    poolable.transform.position = cellPosition + Vector3.up * .500f;
+                    poolable.transform.position = cellPosition + Vector3.up * 0.5f;
                     poolable.gameObject.SetActive(true);
 
                     AnimationEventReceiver animEventReceiver = poolable.GetComponent<AnimationEventReceiver>();
