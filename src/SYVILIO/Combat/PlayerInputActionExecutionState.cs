@@ -25,10 +25,10 @@ public class PlayerInputActionExecutionState : PlayerInputState
         this.parameters = parameters;
     }
 
-    public PlayerInputActionExecutionState(PlayerInputController playerInputController, CombatEncounterModel combatEncounterModel, UnitActionInstance action)
+    public PlayerInputActionExecutionState(PlayerInputController playerInputController, CombatEncounterModel combatEncounterModel, UnitActionInstance actionInstance)
         : base(playerInputController, combatEncounterModel)
     {
-        this.actionInstance = action;
+        this.actionInstance = actionInstance;
     }
 
     public override void OnEnterState(bool pushed)
