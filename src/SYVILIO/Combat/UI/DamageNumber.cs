@@ -31,9 +31,7 @@ namespace SYVILIO.Combat.UI {
         void Start() { }
 
         public void Initialize(int damage) {
-            var str = damage.ToString();
-
-            text.text = str;
+            text.text = damage.ToString();
             text.ForceMeshUpdate();
             
             // Wait for the materials to update, then use that to setup the tweens
